@@ -1,0 +1,5 @@
+using Microsoft.Xna.Framework;
+namespace Pizzarian.disp
+{
+    public delegate Color ColorFunction(int tick, int offset);
+}

@@ -1,0 +1,52 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+using Pizzarian.util;
+
+namespace Pizzarian.disp {
+    class HomeMenu : Menu {
+        protected const int MAINWIDTH = 112;
+        protected const int MAINHEIGHT = 84;
+        protected const int DESCWIDTH = 256;
+        protected const int DESCHEIGHT = 112;
+        protected const int MX = 4;
+        protected const int MY = 2;
+
+        private TextContainer info;
+
+        // BUTTONS
+
+        public void OpenOptionsMenu() {
+            OptionsMenu m = new OptionsMenu("Home", 118, 2);
+            m.SetInitiator(this);
+            m.IsSkippable = true;
+
+            DialogHandler.OpenMenu(m);
+        }
+
+        public void ConfirmQuit() {
+            string mission = LocalizationHandler.GetPhrase("returnconfirm");
+            string[] options = new string[] {
+                LocalizationHandler.GetPhrase("yes"),
+                LocalizationHandler.GetPhrase("no")
+            };
+
+            string[] positions = new string[] {
+                "r:0|c:-2",
+                "c:0"
+            };
+
+            DialogHandler.OpenDialogWithMenu(mission, options, positions, Location.BottomMiddle, Layout.Horizontal);
+        }
+
+        public override void update(double time) {
+            base.update(time);
+        }
+
+        public override void draw(Rectangle viewport, SpriteBatch batch) {
+            base.draw(viewport, batch);
+
+            info.draw(viewport, batch);
+        }
+    }
+}
