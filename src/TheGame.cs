@@ -475,7 +475,7 @@ namespace Pizzarian
                             else if (!DialogHandler.CurrentDialog.IsPrinting && DialogHandler.CurrentDialog.PageCount == 3 && DialogHandler.CurrentDialog.PageNumber == 3)
                             {
                                 string message = LocalizationHandler.GetPhrase("suggesttutorial04") + "^" + LocalizationHandler.GetPhrase("suggesttutorial05");
-                                Menu tempmenu = new Menu(new string[] { LocalizationHandler.GetPhrase("yes"), LocalizationHandler.GetPhrase("no") }, new string[] { "0:0|c:-2", "d:" + message + "|c:-2" }, Menu.Layout.Horizontal, new Point(SCREENWIDTH / 2, SCREENHEIGHT / 3 + 12), new Point(128, 32));
+                                Menu tempmenu = new Menu(new string[] { LocalizationHandler.GetPhrase("yes"), LocalizationHandler.GetPhrase("no") }, new string[] { "0:0|c:-2", "c:-2|d:" + message }, Menu.Layout.Horizontal, new Point(SCREENWIDTH / 2, SCREENHEIGHT / 3 + 12), new Point(128, 32));
                                 DialogHandler.OpenMenu(tempmenu);
                             }
                             // just advance

@@ -25,6 +25,14 @@ namespace Pizzarian.disp
 
         private string returnmap;
 
+        public OptionsMenu(string returnmap, int x, int y)
+            : base(new string[] { LocalizationHandler.GetPhrase("colors"), LocalizationHandler.GetPhrase("volume"), LocalizationHandler.GetPhrase("resolution"), LocalizationHandler.GetPhrase("controls"), LocalizationHandler.GetPhrase("credits") },
+                new string[] { "1:0", "o:0", "7:0", "5:0", "3:0" },
+                Menu.Layout.Vertical, new Point(x, y), new Point(MAINWIDTH, MAINHEIGHT))
+        {
+            this.returnmap = returnmap;
+        }
+
         public void OpenColorSelectWindow()
         {
             Menu menu = new Menu(new string[] { "Original", "Cool Ranch", "Virtual", "Pocket", "Pumpkin Spice" }, 

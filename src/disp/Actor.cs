@@ -174,7 +174,7 @@ namespace Pizzarian.disp
 					int oumph = values[108];
 
 					// our offsets
-					const int ybase = (TheGame.SCREENHEIGHT / 2) + 24;
+					int ybase = (TheGame.SCREENHEIGHT / 2) + 24;
 					const int xbase = 56;
 
 					Image dimg = new Image(Pizzarian.util.Loader.LoadTexture("MapIcons"), xbase, ybase);

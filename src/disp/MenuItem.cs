@@ -298,7 +298,7 @@ namespace Pizzarian.disp
             {
                 //Each action is composed of a command to be executed and then the associated data
                 //formatted down the chain as [COMMAND] : [INT|STRING](^)
-                string[] z = a.Split(':');
+                string[] z = a.Split(new char[] { ':' }, 2);
 
                 //Decompile hierarchical data
                 string[] cdata = z[DATA].Split('`');
@@ -368,7 +368,7 @@ namespace Pizzarian.disp
                         {
                             TheGame.ShowTutorialSuggestion = false;
                             string[] contents = z[DATA].Split('^');
-                            new DialogBox(contents, new Point(TheGame.SCREENWIDTH / 4 - 10, 32), new Point(TheGame.SCREENWIDTH / 2 + 20, TheGame.SCREENHEIGHT / 4));
+                            DialogHandler.OpenDialog(new DialogBox(contents, new Point(TheGame.SCREENWIDTH / 4 - 10, 32), new Point(TheGame.SCREENWIDTH / 2 + 20, TheGame.SCREENHEIGHT / 4)));
                         }
                         else
                         {

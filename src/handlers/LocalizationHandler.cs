@@ -326,7 +326,7 @@ namespace Pizzarian.util
         }
 
         //Return the full-length phrase with the respective id, replacing the parameters
-        public static string GetPhrase(string id, string[] parameters)
+        public static string GetPhrase(string id, params string[] parameters)
         {
             string result = phrases[id];
             for (int ix = 0; ix < parameters.Length; ix++)

@@ -91,8 +91,8 @@ namespace Pizzarian.disp
             }
             else if (values[0] == 5)
             {
-                TheGame.Mode = (values[1] == 0 ? TheGame.GameMode.Normal : values[1] == 1 ? TheGame.GameMode.Demo : TheGame.GameMode.Speedrun);
-                if (TheGame.Mode == TheGame.GameMode.Normal) { DataStore.ChangePlayerCurrency(VAL_BOMBINUSE); }
+                TheGame.Mode = (values[1] == 0 ? TheGame.GameMode.MindlessFun : values[1] == 1 ? TheGame.GameMode.Fun : TheGame.GameMode.ChallengingFun);
+                if (TheGame.Mode == TheGame.GameMode.MindlessFun) { DataStore.ChangePlayerCurrency(VAL_BOMBINUSE); }
                 if (values[2] == 0) { DialogHandler.TutorialStart(); }
                 DialogHandler.CloseAll();
                 TheGame.RequestLevelLoad("Map");
@@ -175,8 +175,8 @@ namespace Pizzarian.disp
             }
             else if (values[0] == 5)
             {
-                TheGame.Mode = (values[1] == 0 ? TheGame.GameMode.Normal : values[1] == 1 ? TheGame.GameMode.Demo : TheGame.GameMode.Speedrun);
-                if (TheGame.Mode == TheGame.GameMode.Normal) { DataStore.ChangePlayerCurrency(VAL_BOMBINUSE); }
+                TheGame.Mode = (values[1] == 0 ? TheGame.GameMode.MindlessFun : values[1] == 1 ? TheGame.GameMode.Fun : TheGame.GameMode.ChallengingFun);
+                if (TheGame.Mode == TheGame.GameMode.MindlessFun) { DataStore.ChangePlayerCurrency(VAL_BOMBINUSE); }
                 if (values[2] == 0) { DialogHandler.TutorialStart(); }
                 DialogHandler.CloseAll();
                 TheGame.RequestLevelLoad("Map");

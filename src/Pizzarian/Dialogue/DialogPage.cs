@@ -89,6 +89,18 @@ namespace Pizzarian.disp
 		{
 			printing=false;
 		}
+		public void Next()
+		{
+			while(curline>=0&&curline<lines.Length&&curchar>=lines[curline].Length){curline++;curchar=0;}
+			if(curline<0||curline>=lines.Length||lines[curline][curchar]==(char)127) Stop();
+			else display[curline]+=lines[curline][curchar++];
+		}
+		public void Skip()
+		{
+			for(int i=0;i<lines.Length;i++) display[i]=new string(lines[i]);
+			curline=lines.Length;
+			Stop();
+		}
 	}
 	#endregion	// DialogPage
 }

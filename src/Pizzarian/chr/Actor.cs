@@ -38,8 +38,8 @@ namespace Pizzarian.disp
 			text.ApplyEffect(Pizzarian.disp.Text.TextEffect.Cool, 1);
 			values[VAL_PIZZAOVERLAY] = Overlay.AddText(text);
 			
-			DataStore.ChangePlayerCurrency((int)(pay * (TheGame.Mode == Mode.Easy ? 1.25f : 1)));
-			DataStore.ChangePopularity((int)(popBoost * (TheGame.Mode == Mode.Easy ? 1.25f : 1)));
+			DataStore.ChangePlayerCurrency((int)(pay * (TheGame.Mode == TheGame.GameMode.MindlessFun ? 1.25f : 1)));
+			DataStore.ChangePopularity((int)(popBoost * (TheGame.Mode == TheGame.GameMode.MindlessFun ? 1.25f : 1)));
 			parent.CurrentMission.DeliverPizza();
 			
 			MediaHandler.SoundPlay("Delivered");
@@ -303,7 +303,7 @@ namespace Pizzarian.disp
 		
 		void TrafficGenerator()
 		{
-			if (TheGame.Mode != Mode.Easy && !DataStore.HaveUpgrade(11) && tick % MAXVALUES == MAXVALUES - 1 && parent.CurrentMission.CutOffs > VAL_SPEED && values[VAL_SPARKLERINUSE] == 0 && Randomize.GetInt(0, Math.Max(VAL_SHIELDEFFECT - parent.CurrentMission.CutOffs / 2, VAL_PIZZACOOLNESS1)) == 0)
+			if (TheGame.Mode != TheGame.GameMode.MindlessFun && !DataStore.HaveUpgrade(11) && tick % MAXVALUES == MAXVALUES - 1 && parent.CurrentMission.CutOffs > VAL_SPEED && values[VAL_SPARKLERINUSE] == 0 && Randomize.GetInt(0, Math.Max(VAL_SHIELDEFFECT - parent.CurrentMission.CutOffs / 2, VAL_PIZZACOOLNESS1)) == 0)
 			{
 				if (parent.Player.Vehicle.VehicleID == 0)
 					values[VAL_SPARKLERINUSE] = 1;
@@ -406,7 +406,7 @@ namespace Pizzarian.disp
 			//Cool
 			if (values[VAL_PIZZACOOLNESS1] == 0 && parent.CurrentMission != null)
 			{
-				int coolDiff = TheGame.Mode == Mode.Easy ? 8 : 6;
+				int coolDiff = TheGame.Mode == TheGame.GameMode.MindlessFun ? 8 : 6;
 				
 				if (values[20] == 0)
 				{

@@ -26,6 +26,22 @@ namespace Pizzarian.disp
 		Item[] bayitems;
 		
 		
+		public PizzariaMenu() : base(new string[]{LocalizationHandler.GetPhrase("psdata"), LocalizationHandler.GetPhrase("pupgrade"), LocalizationHandler.GetPhrase("plaunch"), LocalizationHandler.GetPhrase("exit")},
+									 new string[]{"3:0", "2:0", "1:0", "9:0|x:Map|c:0"},
+									 Menu.Layout.Vertical, new Point(PX, PHEIGHT+PY*2), new Point(MAINX, MAINY))
+		{
+			main = new TextContainer("", new Point(PWIDTH, PHEIGHT), new Point(PX, PY));
+			info = new TextContainer("$"+DataStore.GetPlayerCurrency()+'\n'+LocalizationHandler.GetPhrase("pmshare")+" "+DataStore.GetMarketShare().ToString("00.0")+"%", new Point(MAINX, DESCHEIGHT-MAINY), new Point(PX, PHEIGHT+PY*2+MAINY));
+			
+			if(DataStore.GetPlayerCurrency() < DataStore.GetPizzaPrintingPrice())
+			{
+				items[2].SetText(LocalizationHandler.GetPhrase("pjneeded", DataStore.GetPizzaPrintingPrice().ToString()));
+				DisableItem(2);
+			}
+			
+			DialogHandler.TutorialTrigger("t17");
+		}
+		
 		public void OpenLaunchMenu()
 		{
 			List<Vehicle> processed = DataStore.GetOwnedVehicles();

@@ -4,7 +4,6 @@ using System.Linq;
 using Pizzarian.disp;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Pizzarian.ais;
 
 namespace Pizzarian.util
 {

@@ -267,7 +267,7 @@ namespace Pizzarian.disp
 
             pos = new Point(parentActor.pos.X + values[VAL_OFFSETX], parentActor.pos.Y + values[VAL_OFFSETY]);
 
-            int factor = TheGame.Mode == TheGame.GameMode.Student ? 3 : (TheGame.Mode == TheGame.GameMode.Fun ? 2 : 1);
+            int factor = TheGame.Mode == TheGame.GameMode.MindlessFun ? 3 : (TheGame.Mode == TheGame.GameMode.Fun ? 2 : 1);
 
             if (tick == 0)            
             {
@@ -379,7 +379,7 @@ namespace Pizzarian.disp
 
             pos = new Point(parentActor.pos.X + values[VAL_OFFSETX], parentActor.pos.Y + values[VAL_OFFSETY]);
 
-            int factor = TheGame.Mode == TheGame.GameMode.Student ? 3 : (TheGame.Mode == TheGame.GameMode.Fun ? 2 : 1);
+            int factor = TheGame.Mode == TheGame.GameMode.MindlessFun ? 3 : (TheGame.Mode == TheGame.GameMode.Fun ? 2 : 1);
 
             if (tick == 0)
             {
@@ -553,7 +553,7 @@ namespace Pizzarian.disp
             {
                 int relaytick = tick + values[VAL_OFFSET];
 
-                int cycle = TheGame.Mode == TheGame.GameMode.Student ? 128 : (TheGame.Mode == TheGame.GameMode.Fun ? 96 : 64);
+                int cycle = TheGame.Mode == TheGame.GameMode.MindlessFun ? 128 : (TheGame.Mode == TheGame.GameMode.Fun ? 96 : 64);
 
                 if (relaytick > cycle && relaytick % cycle == 0)
                 {

@@ -1,6 +1,5 @@
 using Pizzarian.util;
 using Microsoft.Xna.Framework;
-using Pizzarian.snd;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
@@ -16,6 +15,20 @@ namespace Pizzarian.disp
 
         private FileInfoBox[] fileinfo;
         private string extension;
+
+        public FileMenu(FileMenuType type)
+            : base(new Point[] { new Point(88, 28), new Point(88, 84), new Point(88, 140), new Point(88, 196) },
+                (type == FileMenuType.Save) ? new string[] { "1:0", "1:1", "1:2", "1:3" } : new string[] { "2:0", "2:1", "2:2", "2:3" },
+                Point.Zero, new Point(TheGame.SCREENWIDTH, TheGame.SCREENHEIGHT))
+        {
+            ShowBackground = false;
+            extension = ".sav";
+            fileinfo = new FileInfoBox[4];
+            for (int i = 0; i < fileinfo.Length; i++)
+            {
+                fileinfo[i] = GetFileInfo(i);
+            }
+        }
 
         private FileInfoBox GetFileInfo(int i)
         {

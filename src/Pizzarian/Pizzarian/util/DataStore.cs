@@ -737,7 +737,7 @@ namespace Pizzarian.util
             {
                 if (o.Owned && !o.Equipped && o.OptionID != 21 && o.OptionID != 8)
                 {
-                    if (includepaint || o.OptionType != disp.Option.Type.Paint) { all.Add(o); }
+                    if (includepaint || o.OptionType != disp.Option.Type.PaintJob) { all.Add(o); }
                 }
             }
 

@@ -7,18 +7,18 @@ using Pizzarian.util;
 namespace Pizzarian.disp {
     partial class Actor : Displayable {
         //ENUM
-        enum Face {
+        protected enum Face {
             Base,
             Talk,
             Blink,
             Thank,
             Unthank
         }
-        enum Orientation {
+        protected enum Orientation {
             Horizontal,
             Vertical
         }
-        enum Tilt {
+        protected enum Tilt {
             Left,
             Center,
             Right,

@@ -14,6 +14,24 @@ namespace Pizzarian.disp {
 
         private TextContainer info;
 
+        public HomeMenu() : base(new string[] {
+                LocalizationHandler.GetPhrase("options"),
+                LocalizationHandler.GetPhrase("hsave"),
+                LocalizationHandler.GetPhrase("hload"),
+                LocalizationHandler.GetPhrase("hreturn"),
+                LocalizationHandler.GetPhrase("hexit")
+            }, new string[] {
+                "1:0",
+                "z:0",
+                "y:0",
+                "2:0",
+                "x:Map|c:0"
+            }, Layout.Vertical, new Point(MX, MY), new Point(MAINWIDTH, MAINHEIGHT)) {
+            info = new TextContainer(DataStore.GetCurrentStardate() + " " + DataStore.GetCurrentStartime() + '\n' + "$" + DataStore.GetPlayerCurrency(), new Point(MAINWIDTH, 40), new Point(MX, MAINHEIGHT + MY * 2));
+
+            DialogHandler.TutorialTrigger("t04");
+        }
+
         // BUTTONS
 
         public void OpenOptionsMenu() {

@@ -38,7 +38,7 @@ namespace Pizzarian.disp
 
 				if(values[VAL_SPARKLERINUSE] > 0)// if firing weapon
 				{
-					imax = TheGame.Mode == TheGame.GameMode.Normal ? 3 :
+					imax = TheGame.Mode == TheGame.GameMode.MindlessFun ? 3 :
 						TheGame.Mode == TheGame.GameMode.Fun ? 2 : 1;
 					if(parent.Player.Worldprint.Intersects(new Rectangle(Worldprint.Right, Worldprint.Center.Y - 16,
 						TheGame.SCREENWIDTH, 32)))

@@ -41,6 +41,15 @@ namespace Pizzarian.disp {
         private List<Option> optionlist;
         private List<Item> itemlist;
 
+        public ShopMenu(List<Vehicle> vlist, List<Option> olist, List<Item> ilist) : base(new string[4] { LocalizationHandler.GetPhrase("sbuy"), LocalizationHandler.GetPhrase("ssell"), LocalizationHandler.GetPhrase("smodify"), LocalizationHandler.GetPhrase("exit") }, new string[4] { "1:1", "1:2", "2:0", "x:Map|c:0" }, Menu.Layout.Vertical, new Point(SHOPX, SHOPHEIGHT + SHOPY * 2), new Point(MAINX, MAINY)) {
+            this.vehiclelist = vlist;
+            this.optionlist = olist;
+            this.itemlist = ilist;
+            this.shop = new TextContainer("", new Point(SHOPWIDTH, SHOPHEIGHT), new Point(SHOPX, SHOPY));
+            this.currency = new TextContainer("$" + DataStore.GetPlayerCurrency(), new Point(MAINX, DESCHEIGHT - MAINY), new Point(SHOPX, SHOPHEIGHT + SHOPY * 2 + MAINY));
+            DialogHandler.TutorialTrigger("t11");
+        }
+
         #region Menus
         public void OpenTypeSelectMenu(int a) {
             this.typemenu = new Menu(new string[3] {LocalizationHandler.GetPhrase("svehicles"), LocalizationHandler.GetPhrase("soptions"), LocalizationHandler.GetPhrase("sitems")}, new string[3] {a+":0", a+":1", a+":2"}, Menu.Layout.Vertical, new Point(84, 132), new Point(96, 64));
@@ -83,12 +92,12 @@ namespace Pizzarian.disp {
                     break;
                 case ShopType.Option:
                     o = DataStore.GetOptionByID(id);
-                    action = "p:" + id + ((o.OptionType == Option.Type.Paint) ? "|e:" + this.selectedvehicle + "`" + id : ""); 
+                    action = "p:" + id + ((o.OptionType == Option.Type.PaintJob) ? "|e:" + this.selectedvehicle + "`" + id : ""); 
                     target = "h:" + (this.state == ShopState.Buying ? "-" : "") + o.MSRP;
                     name = o.Name;
                     cost = "$" + o.MSRP;
                     v2 = DataStore.GetVehicleByID(this.selectedvehicle);
-                    comp = o.GetSpecComparison((o.OptionType == Option.Type.Paint) ? v2.Paint : ((o.OptionType == Option.Type.Engine) ? v2.Engine : ((o.OptionType == Option.Type.EngineMod) ? v2.EngineMod : v2.Weapon)));
+                    comp = o.GetSpecComparison((o.OptionType == Option.Type.PaintJob) ? v2.Paint : ((o.OptionType == Option.Type.Engine) ? v2.Engine : ((o.OptionType == Option.Type.EngineMod) ? v2.EngineMod : v2.Weapon)));
                     DialogHandler.OpenDialog(comp, new Point(262, 124), new Point(136, DESCHEIGHT), true);
                     break;
                 default:
@@ -264,7 +273,7 @@ namespace Pizzarian.disp {
 
             int count = 0;
             foreach (Option o in list) {
-                if (o.OptionType != Option.Type.Paint) {
+                if (o.OptionType != Option.Type.PaintJob) {
                     string applywords = LocalizationHandler.GetPhrase("sofor");
                     for (int i=0; i<o.ApplicableVehicles.Length; i++) { 
                         applywords += ((i>0)?", ":"")+DataStore.GetVehicleByID(o.ApplicableVehicles[i]).Make+" "+DataStore.GetVehicleByID(o.ApplicableVehicles[i]).Model; 
@@ -507,7 +516,7 @@ namespace Pizzarian.disp {
                         case ShopType.Option:
                             bool hasPaint = false;
                             Option removedo = null;
-                            foreach (Option o in optionlist) { if (o.Owned) { if (o.OptionType == Option.Type.Paint) { hasPaint = true; } removedo = o; } }
+                            foreach (Option o in optionlist) { if (o.Owned) { if (o.OptionType == Option.Type.PaintJob) { hasPaint = true; } removedo = o; } }
                             if (removedo != null) {
                                 if (removedo.OptionID == 9) {
                                     DialogHandler.TutorialTrigger("t14");

@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Pizzarian.disp;
+using Pizzarian.util;
+using Xunit;
+
+namespace Pizzarian.Tests
+{
+    // Each menu opened where the game opens it, and one of its items picked as the player would.
+    [Collection("Game")]
+    public class MenuTests
+    {
+        readonly GameFixture fixture;
+        public MenuTests(GameFixture f) { fixture = f; }
+
+        // loads the level and waits for its actor to open the menu
+        T Reach<T>(string level) where T : Menu
+        {
+            fixture.Do(() => { DialogHandler.CloseAll(); DialogHandler.TutorialClear(); TheGame.RequestLevelLoad(level); });
+            Assert.True(fixture.StepUntil(() => DialogHandler.CurrentDialog is T, 1200), typeof(T).Name + " did not open in " + level);
+            T menu = null;
+            fixture.Do(() => menu = (T)DialogHandler.CurrentDialog);
+            return menu;
+        }
+
+        // picks item i of the menu on top
+        void Pick(int i)
+        {
+            fixture.Do(() =>
+            {
+                Menu m = (Menu)DialogHandler.CurrentDialog;
+                m.SetSelect(i);
+                m.SelectedItem.ExecuteActions();
+            });
+        }
+
+        [Fact]
+        public void OptionsFromTheTitleChangeTheColours()
+        {
+            int before = TheGame.SCREENCOLOR;
+            Color lighter = TheGame.LIGHTER;
+            int scheme = (before + 1) % 5;
+
+            fixture.Do(() => { DialogHandler.CloseAll(); TheGame.RequestLevelLoad("Title2"); });
+            Assert.True(fixture.StepUntil(() => DialogHandler.CurrentDialog is Menu, 1200));
+            fixture.Do(() =>
+            {
+                Menu title = (Menu)DialogHandler.CurrentDialog;
+                for (int i = 0; i < title.ItemCount; i++)
+                {
+                    title.SetSelect(i);
+                    if (title.SelectedItem.Text == LocalizationHandler.GetPhrase("options")) { title.SelectedItem.ExecuteActions(); break; }
+                }
+            });
+            Assert.True(fixture.StepUntil(() => DialogHandler.CurrentDialog is OptionsMenu, 600));
+
+            Pick(0);                    // Colors
+            Pick(scheme);               // a scheme other than the current one
+            Assert.True(fixture.StepUntil(() => TheGame.SCREENCOLOR == scheme, 1200));
+            Assert.NotEqual(lighter, TheGame.LIGHTER);
+
+            fixture.Do(() => TheGame.RequestColorChange(before));
+            Assert.True(fixture.StepUntil(() => TheGame.SCREENCOLOR == before, 1200));
+        }
+
+        [Fact]
+        public void HomeOpensTheOptions()
+        {
+            HomeMenu home = Reach<HomeMenu>("Home");
+
+            Pick(0);                    // Options
+
+            fixture.Do(() =>
+            {
+                OptionsMenu options = Assert.IsType<OptionsMenu>(DialogHandler.CurrentDialog);
+                Assert.Same(home, options.Initiator);
+            });
+        }
+
+        [Fact]
+        public void SaveAndLoadFromHome()
+        {
+            string file = Path.Combine(AppContext.BaseDirectory, "savedata", "save3.sav");
+            File.Delete(file);
+            Reach<HomeMenu>("Home");
+            fixture.Do(() => DataStore.SetPlayerCurrency(12345));
+
+            Pick(1);                    // Save
+            fixture.Do(() => Assert.IsType<FileMenu>(DialogHandler.CurrentDialog));
+            Pick(3);                    // slot 3
+            Assert.True(File.Exists(file));
+
+            fixture.Do(() => { DialogHandler.CloseDialog(); DataStore.SetPlayerCurrency(1); });
+            Pick(2);                    // Load
+            fixture.Do(() => Assert.IsType<FileMenu>(DialogHandler.CurrentDialog));
+            Pick(3);
+
+            fixture.Do(() => Assert.Equal(12345, DataStore.GetPlayerCurrency()));
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void VehicleBoughtInBlackMartIsInTheLaunchList()
+        {
+            fixture.Do(() => DataStore.SetPlayerCurrency(1000000));
+            Reach<ShopMenu>("Shop");
+            Vehicle bought = null;
+            fixture.Do(() => bought = DataStore.GetNewVehicles()[0]);
+
+            Pick(0);                    // Buy
+            Pick(0);                    // Vehicles
+            Pick(0);                    // the first vehicle on sale
+            Pick(0);                    // Yes
+            fixture.Do(() => Assert.True(bought.Owned));
+
+            Reach<PizzariaMenu>("Pizzarian");
+            Pick(2);                    // Launch!
+            fixture.Do(() =>
+            {
+                Menu launch = (Menu)DialogHandler.CurrentDialog;
+                bool listed = false;
+                for (int i = 0; i < launch.ItemCount; i++)
+                {
+                    launch.SetSelect(i);
+                    listed |= launch.SelectedItem.Description == bought.TechnicalSpecs;
+                }
+                Assert.True(listed);
+            });
+        }
+
+        [Fact]
+        public void MissionLaunchedFromPizzarianStarts()
+        {
+            fixture.Do(() => DataStore.SetPlayerCurrency(1000000));
+            Reach<PizzariaMenu>("Pizzarian");
+
+            Pick(2);                    // Launch!
+            fixture.Do(() =>
+            {
+                if (!(DialogHandler.CurrentDialog is NumberMenu)) { Menu m = (Menu)DialogHandler.CurrentDialog; m.SetSelect(0); m.SelectedItem.ExecuteActions(); }
+                DialogHandler.Proceed();    // deliveries per moon
+                DialogHandler.Proceed();    // pizzas to print
+                Menu bay = (Menu)DialogHandler.CurrentDialog;
+                if (bay.SelectedItem.Type == MenuItem.MenuItemType.Image) { bay.SetSelect(bay.ItemCount - 1); bay.SelectedItem.ExecuteActions(); }
+            });
+            Pick(0);                    // Yes, begin deliveries
+
+            Assert.True(fixture.StepUntil(() => fixture.Level.CurrentMission != null, 1200));
+        }
+    }
+}
