@@ -655,6 +655,7 @@ namespace Pizzarian
                 MediaHandler.LoadSong("ShipShopBeat", Content.Load<SoundEffect>("ShipShopBeat"));
                 Camera.SetDestination(Point.Zero);
                 DataStore.ClearActors();
+                if (DialogHandler.Chatter != null) { DialogHandler.Chatter.Close(); }
                 level.Load(requestedlevelname);
                 requestedlevelposition = Point.Zero;
                 requestedlevelname = "";

@@ -82,7 +82,7 @@ namespace Pizzarian.Tests
         public void SaveAndLoadFromHome()
         {
             string file = Path.Combine(AppContext.BaseDirectory, "savedata", "save3.sav");
-            File.Delete(file);
+            if (File.Exists(file)) File.Delete(file);
             Reach<HomeMenu>("Home");
             fixture.Do(() => DataStore.SetPlayerCurrency(12345));
 
@@ -92,6 +92,7 @@ namespace Pizzarian.Tests
             Assert.True(File.Exists(file));
 
             fixture.Do(() => { DialogHandler.CloseDialog(); DataStore.SetPlayerCurrency(1); });
+            fixture.Step(1);
             Pick(2);                    // Load
             fixture.Do(() => Assert.IsType<FileMenu>(DialogHandler.CurrentDialog));
             Pick(3);
