@@ -25,7 +25,8 @@ namespace Pizzarian.disp
             this.text = text;
             this.name = text;
             this.pos = new Point(x, y);
-            this.graphsize = new Point((int)font.MeasureString(text).X, (int)font.MeasureString(text).Y);
+            Vector2 size = font.MeasureString(text);
+            this.graphsize = new Point((int)size.X, (int)size.Y);
             this.color = c;
             this.visible = true;
             this.uniqueid = Displayable.ReservedUID;
@@ -53,7 +54,7 @@ namespace Pizzarian.disp
         {
             this.haseffect = true;
             this.effect = e;
-            this.speed = speed < 1 ? 1 : (speed > 64 ? 64 : speed);
+            this.speed = speed;
             this.tick = 0;
             this.visible = true;
         }
@@ -76,7 +77,7 @@ namespace Pizzarian.disp
         public override void update(double time)
         {
             if (this.target != null)
-                this.pos = new Point(this.target.Position.X + this.offset.X, this.target.Position.Y + this.offset.Y - ((this.haseffect && this.effect == TextEffect.Cool) ? this.tick / 4 : 0));
+                this.pos = new Point(this.target.Position.X + this.offset.X, this.target.Position.Y + this.offset.Y);
             if (!this.haseffect)
                 return;
 
@@ -84,9 +85,7 @@ namespace Pizzarian.disp
             int step = 64 / this.speed;
             switch (this.effect)
             {
-                case TextEffect.Cool: // pops up, drifts upwards and is gone after two steps
-                    if (this.target == null && this.tick % 4 == 3)
-                        this.pos.Y--;
+                case TextEffect.Cool: // pops up, drifts upwards (see draw) and is gone after two steps
                     this.remove = this.tick >= step * 2;
                     break;
                 case TextEffect.ScrollAndBlink: // crosses the screen from the right edge and is gone past the left one
@@ -98,7 +97,7 @@ namespace Pizzarian.disp
                     this.remove = this.tick >= step * 3;
                     break;
                 case TextEffect.Blink: // blinks until removed
-                    this.visible = (this.tick / (step / 2 < 1 ? 1 : step / 2)) % 2 == 0;
+                    this.visible = (this.tick / (step / 2)) % 2 == 0;
                     break;
             }
             this.tick++;
@@ -109,7 +108,8 @@ namespace Pizzarian.disp
             if (!this.visible)
                 return;
             bool world = this.target != null && this.target.UsesWorldspace;
-            batch.DrawString(this.font, this.text, new Vector2(this.pos.X - (world ? viewport.X : 0), this.pos.Y - (world ? viewport.Y : 0)), this.color);
+            int rise = (this.haseffect && this.effect == TextEffect.Cool) ? this.tick / 4 : 0;
+            batch.DrawString(this.font, this.text, new Vector2(this.pos.X - (world ? viewport.X : 0), this.pos.Y - rise - (world ? viewport.Y : 0)), this.color);
         }
     }
 }
