@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Pizzarian.disp;
 using Pizzarian.util;
@@ -128,6 +130,68 @@ namespace Pizzarian.Tests
                 }
                 Assert.True(listed);
             });
+        }
+
+        // true when each entry of the menu on top is greyed out exactly when its price (the number after
+        // "$" in its description, found by name) is above the money left
+        void AssertGreyedOutByPrice(Func<string, int> price)
+        {
+            fixture.Do(() =>
+            {
+                Menu m = (Menu)DialogHandler.CurrentDialog;
+                for (int i = 0; i < m.ItemCount; i++)
+                {
+                    m.SetSelect(i);
+                    Assert.True(m.SelectedItem.Disabled == price(m.SelectedItem.Description) > DataStore.GetPlayerCurrency(), m.SelectedItem.Description);
+                }
+            });
+        }
+
+        [Fact]
+        public void BlackMartGreysOutTheShipsDearerThanTheMoneyLeft()
+        {
+            List<Vehicle> sale = null;
+            fixture.Do(() =>
+            {
+                DataStore.LoadGameData();
+                sale = DataStore.GetNewVehicles();
+                DataStore.SetPlayerCurrency(sale[0].CurrentValue + sale[1].CurrentValue); // the second ship stays affordable
+            });
+            Reach<ShopMenu>("Shop");
+
+            Pick(0);                    // Buy
+            Pick(0);                    // Vehicles
+            Pick(0);                    // the first ship on sale
+            Pick(0);                    // Yes
+            fixture.Step(1);
+
+            AssertGreyedOutByPrice(d => sale.Single(v => d.StartsWith(v.Name + '\n')).CurrentValue);
+        }
+
+        [Fact]
+        public void PizzarianGreysOutTheUpgradesDearerThanTheMoneyLeft()
+        {
+            List<Upgrade> all = null;
+            fixture.Do(() =>
+            {
+                DataStore.LoadGameData();
+                all = DataStore.GetNewUpgrades();
+                DataStore.SetPlayerCurrency(DataStore.GetUpgradeByID(6).MSRP + 8700);
+            });
+            Reach<PizzariaMenu>("Pizzarian");
+
+            Pick(1);                    // Upgrade
+            fixture.Do(() =>
+            {
+                Menu m = (Menu)DialogHandler.CurrentDialog;
+                for (int i = 0; i < m.ItemCount && !m.SelectedItem.Description.StartsWith("Shark Buddy:"); i++) m.SetSelect(i);
+                m.SelectedItem.ExecuteActions();
+            });
+            Pick(0);                    // Yes: Shark Buddy, whose two followers enter the menu in its place
+            fixture.Do(() => Assert.True(DataStore.HaveUpgrade(6)));
+            fixture.Step(1);
+
+            AssertGreyedOutByPrice(d => all.Single(u => d.StartsWith(u.Name + ": $")).MSRP);
         }
 
         [Fact]

@@ -19,6 +19,7 @@ namespace Pizzarian.disp
 		
 		TextContainer info, main;
 		Menu baymenu, upgrademenu;
+		List<Upgrade> upgradelist;
 				
 		int deliveryvehicle;
 		int[] moons, pizzas;
@@ -474,6 +475,7 @@ namespace Pizzarian.disp
 				List<string> choicesactions = new List<string>(),
 						 	 descriptions = new List<string>();
 				List<int> disable = new List<int>();
+				upgradelist = new List<Upgrade>();
 			
 				int count = 0;
 				foreach(Upgrade u in available)
@@ -485,6 +487,7 @@ namespace Pizzarian.disp
 						images.Add(x);
 						choicesactions.Add("1:2`"+u.UpgradeID);
 						descriptions.Add(u.Name+": $"+u.MSRP+"\n\n"+u.Description);
+						upgradelist.Add(u);
 						
 						if(u.MSRP > DataStore.GetPlayerCurrency())
 							disable.Add(count);
@@ -534,18 +537,12 @@ namespace Pizzarian.disp
 			DataStore.ChangePlayerCurrency(-processed.MSRP);
 			
 			List<Upgrade> available = DataStore.GetNewUpgrades();
-			List<int> disable = new List<int>();
 			
 			int count = 0;
 			foreach(Upgrade u in available)
 			{	
 				if(u.Prerequisite == -1 || DataStore.HaveUpgrade(u.Prerequisite))
-				{
-					if(u.MSRP > DataStore.GetPlayerCurrency())
-						disable.Add(count);
-					
 					count++;
-				}
 			}
 		
 			if(count == 0)
@@ -562,19 +559,21 @@ namespace Pizzarian.disp
 				Image x = new Image(Loader.LoadTexture("Icons"), 0, 0);
 				x.SetSource(u.UpgradeID%10*32, u.UpgradeID/10*32+192, 32, 32);
 				upgrademenu.AddItem(upgrademenu.SelectedIndex, x, "1:2`"+u.UpgradeID, u.Name+": $"+u.MSRP+"\n\n"+u.Description);
-				
-				if(u.MSRP > DataStore.GetPlayerCurrency())
-					disable.Add(upgrademenu.SelectedIndex);
+				upgradelist.Insert(upgrademenu.SelectedIndex, u);
 				
 				count++;
 			}
 			
 			upgrademenu.RemoveItem(upgrademenu.SelectedIndex + count);
+			upgradelist.Remove(processed);
 			
 			if(upgrademenu.ItemCount > 0)
 			{	
-				foreach(int i in disable)
-					upgrademenu.DisableItem(i);
+				for(int i = 0; i < upgradelist.Count; i++)
+					if(upgradelist[i].MSRP > DataStore.GetPlayerCurrency())
+						upgrademenu.DisableItem(i);
+					else
+						upgrademenu.EnableItem(i);
 				
 				upgrademenu.UpdateDescription();
 			}

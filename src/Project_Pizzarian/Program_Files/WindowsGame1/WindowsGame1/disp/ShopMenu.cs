@@ -494,6 +494,7 @@ namespace Pizzarian.disp {
                                 if (v.Owned) { 
                                     openmenu.RemoveItem(count); 
                                     removed = v; 
+                                    count--;
                                 } else if (v.CurrentValue > DataStore.GetPlayerCurrency()) { 
                                     openmenu.DisableItem(count); 
                                 } else { 
