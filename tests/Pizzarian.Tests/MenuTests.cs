@@ -132,8 +132,8 @@ namespace Pizzarian.Tests
             });
         }
 
-        // true when each entry of the menu on top is greyed out exactly when its price (the number after
-        // "$" in its description, found by name) is above the money left
+        // asserts that each entry of the menu on top is greyed out exactly when its price (price of the
+        // entry's description) is above the money left
         void AssertGreyedOutByPrice(Func<string, int> price)
         {
             fixture.Do(() =>
@@ -176,7 +176,7 @@ namespace Pizzarian.Tests
             {
                 DataStore.LoadGameData();
                 all = DataStore.GetNewUpgrades();
-                DataStore.SetPlayerCurrency(DataStore.GetUpgradeByID(6).MSRP + 8700);
+                DataStore.SetPlayerCurrency(DataStore.GetUpgradeByID(6).MSRP + 8700); // left: the Jammer ($8000) but not Shark Academy ($9000)
             });
             Reach<PizzariaMenu>("Pizzarian");
 
