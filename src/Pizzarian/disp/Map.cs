@@ -85,7 +85,7 @@ namespace Pizzarian.disp
                     int num10 = (this.mapsize.X < num3) ? this.mapsize.X : (((j + 1) * num3) > this.mapsize.X) ? this.mapsize.X : ((j + 1) * num3);
                     for (int k = 0; k < 4; k++)
                     {
-                        this.display[j, i][k] = new RenderTarget2D(Loader.GraphicsDevice, (this.displaysize.X <= 2048.0) ? this.displaysize.X : ((j < (length - 1)) ? 0x800 : ((int) (((double) this.displaysize.X) % 2048.0))), (this.displaysize.Y <= 2048.0) ? this.displaysize.Y : ((i < (num2 - 1)) ? 0x800 : ((int) (((double) this.displaysize.Y) % 2048.0))));
+                        this.display[j, i][k] = new RenderTarget2D(Loader.GraphicsDevice, (this.displaysize.X <= 2048.0) ? this.displaysize.X : ((j < (length - 1)) ? 0x800 : (this.displaysize.X - ((length - 1) * 0x800))), (this.displaysize.Y <= 2048.0) ? this.displaysize.Y : ((i < (num2 - 1)) ? 0x800 : (this.displaysize.Y - ((num2 - 1) * 0x800))));
                         this.drawToTarget(this.display[j, i][k], k, num9, num10, num6, num7);
                         this.displaydata[j, i][k] = new int[this.display[j, i][k].Width * this.display[j, i][k].Height];
                         this.display[j, i][k].GetData<int>(this.displaydata[j, i][k]);
@@ -116,6 +116,7 @@ namespace Pizzarian.disp
                 }
             }
             batch.End();
+            batch.Dispose();
             graphicsDevice.SetRenderTarget(null);
         }
 

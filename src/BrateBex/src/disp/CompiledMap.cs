@@ -31,7 +31,7 @@ namespace Pizzarian.disp {
                     int startx = i * spanx;
                     int endx = mapsize.X < spanx ? mapsize.X : (i + 1) * spanx > mapsize.X ? mapsize.X : (i + 1) * spanx;
 
-                    this.display[i, j][0] = new RenderTarget2D(Loader.GraphicsDevice, displaysize.X <= MAXTEXSIZE ? displaysize.X : i < sx - 1 ? 2048 : (int)(displaysize.X % MAXTEXSIZE), displaysize.Y <= MAXTEXSIZE ? displaysize.Y : j < sy - 1 ? 2048 : (int)(displaysize.Y % MAXTEXSIZE));
+                    this.display[i, j][0] = new RenderTarget2D(Loader.GraphicsDevice, displaysize.X <= MAXTEXSIZE ? displaysize.X : i < sx - 1 ? 2048 : displaysize.X - (sx - 1) * 2048, displaysize.Y <= MAXTEXSIZE ? displaysize.Y : j < sy - 1 ? 2048 : displaysize.Y - (sy - 1) * 2048);
 
                     GraphicsDevice g = this.display[i, j][0].GraphicsDevice;
 
@@ -46,6 +46,7 @@ namespace Pizzarian.disp {
                     }
 
                     batch.End();
+                    batch.Dispose();
                     g.SetRenderTarget(null);
 
                     this.displaydata[i, j][0] = new int[this.display[i, j][0].Width * this.display[i, j][0].Height];
