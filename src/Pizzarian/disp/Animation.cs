@@ -70,7 +70,7 @@ namespace Pizzarian.disp
                 motion = 0;
                 return;
             }
-            if (motion > 1.0f)
+            if (motion >= 1.0f)
             {
                 tick++;
                 motion = motion % 1.0f;
