@@ -93,7 +93,7 @@ namespace Pizzarian.util
         /// </summary>
         public static bool IsAtDestination
         {
-            get { return destination.X - offset.X == viewport.X && destination.Y - offset.Y == viewport.Y; }
+            get { return lockx && locky || destination.X - offset.X == viewport.X && destination.Y - offset.Y == viewport.Y; }
         }
 
         /// <summary>
@@ -334,7 +334,7 @@ namespace Pizzarian.util
                     {
                         viewport.X = d.X;
                     }
-                    else if (Math.Abs(viewport.X - d.X) < velocity.X * time * 1.5)
+                    else if (Math.Abs(viewport.X - d.X) < Math.Abs(velocity.X) * time * 1.5)
                     {
                         lockx = true;
                         viewport.X = d.X;
@@ -354,7 +354,7 @@ namespace Pizzarian.util
                     {
                         viewport.Y = d.Y;
                     }
-                    else if (Math.Abs(viewport.Y - d.Y) < velocity.Y * time * 1.5)
+                    else if (Math.Abs(viewport.Y - d.Y) < Math.Abs(velocity.Y) * time * 1.5)
                     {
                         locky = true;
                         viewport.Y = d.Y;
