@@ -173,7 +173,7 @@ namespace Pizzarian.disp
             }
             if (this.subtitle != "")
             {
-                batch.DrawString(DialogHandler.SmallOutlinedFont, this.subtitle, new Vector2((float) (((this.Bounds.Right - 4) - DialogHandler.SmallOutlinedFont.MeasureString(this.subtitle).X) - offset.X), (float) ((this.Bounds.Bottom - 8) - offset.Y)), Color.White);
+                batch.DrawString(DialogHandler.SmallOutlinedFont, this.subtitle, new Vector2((float) (((this.Bounds.Right - (this.showborder ? 4 : 0)) - DialogHandler.SmallOutlinedFont.MeasureString(this.subtitle).X) - offset.X), (float) ((this.Bounds.Bottom - (this.showborder ? 8 : 4)) - offset.Y)), Color.White);
             }
         }
 

@@ -77,7 +77,7 @@ namespace Pizzarian.disp
         public Image GetImageOverlay()
         {
             Image i = new Image(util.Loader.LoadTexture("Icons"), TheGame.SCREENWIDTH-48, TheGame.SCREENHEIGHT-44);
-            i.SetSource(itemid * 32, 256, 32, 32);
+            i.SetSource((itemid % 10) * 32, (itemid/10)*32 + 256, 32, 32);
             i.SetSubtitle(count.ToString());
             return i;
         }

@@ -121,7 +121,7 @@ namespace Pizzarian.disp {
 		}
 
 		public static Vector2 CurveMotion(float angle, int tick, int offset, int life) {
-			float offangle = ((int)((Math.Log(tick))) * ((float)Math.PI / 4) / 2);
+			float offangle = ((int)((Math.Log(Math.Max(tick, 1)))) * ((float)Math.PI / 4) / 2);
 			return new Vector2((float)Math.Cos(angle + offangle), -(float)Math.Sin(angle + offangle));
 		}
 

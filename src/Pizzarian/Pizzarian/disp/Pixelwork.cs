@@ -513,7 +513,7 @@ namespace Pizzarian.disp
             }
             if (tick % rate == 0)
             {
-                for (int i = 0; i < (mult + left); i++)
+                for (int i = 0; i < (int)(mult + left); i++)
                 {
                     if (count <= 0 && count >= 0)
                         break;

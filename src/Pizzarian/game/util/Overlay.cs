@@ -86,7 +86,7 @@ namespace Pizzarian.util
         }
         public static void ApplyTextEffect(int uid, Text.TextEffect effect, int effectspeed)
         {
-            foreach (Displayable d in overlays)
+            foreach (Displayable d in overlays.Concat(spawnpool))
                 if (d is Text && d.UID == uid)
                 {                    
                     Text match = (Text)d;
@@ -96,7 +96,7 @@ namespace Pizzarian.util
         }
         public static void RemoveTextEffect(int uid)
         {
-            foreach (Displayable d in overlays)
+            foreach (Displayable d in overlays.Concat(spawnpool))
                 if (d is Text && d.UID == uid)
                 {                    
                     Text match = (Text)d;
@@ -118,7 +118,7 @@ namespace Pizzarian.util
         }
         public static void SetImageSubtitle(int uid, string subtitle)
         {
-            foreach (Displayable d in overlays)
+            foreach (Displayable d in overlays.Concat(spawnpool))
                 if (d is Image && d.UID == uid)
                 {
                     Image match = (Image)d;
@@ -137,7 +137,7 @@ namespace Pizzarian.util
         }
         public static bool StopEffect(int uid)
         {
-            foreach (Displayable d in overlays)
+            foreach (Displayable d in overlays.Concat(spawnpool))
                 if (d.UID == uid)
                 {
                     Pixelwork match = (Pixelwork)d;
@@ -155,7 +155,7 @@ namespace Pizzarian.util
 
         public static bool RemoveOverlay(int uid)
         {
-            foreach (Displayable d in overlays)
+            foreach (Displayable d in overlays.Concat(spawnpool))
             {
                 if (d.UID == uid)
                 {
