@@ -440,8 +440,6 @@ namespace Pizzarian.disp
 			for(int i = 0; i < bayitems.Length; i++)
 				if(bayitems[i] != null)
 				{
-					if(bayitems[i].Name != "Pizza")
-						DataStore.RemoveItemFromInventory(bayitems[i].Name, bayitems[i].Count);
 					processed.PlaceItemInBay(bayitems[i], index++);
 				}		
 			
