@@ -49,7 +49,7 @@ namespace Pizzarian.disp
 				for(int j=0;j<change.Length;j++)
 				{
 					total+=values[j];
-					change[j]=total<=count?values[j]:values[j]-(total-count);
+					change[j]=Math.Max(min,total<=count?values[j]:values[j]-(total-count));
 				}
 			}
 			
@@ -90,7 +90,7 @@ namespace Pizzarian.disp
 				for(int j=0;j<change.Length;j++)
 				{
 					total+=values[j];
-					change[j]=total<=count?values[j]:values[j]-(total-count);
+					change[j]=Math.Max(min,total<=count?values[j]:values[j]-(total-count));
 				}
 			}
 			
@@ -177,7 +177,7 @@ namespace Pizzarian.disp
 		
 		public bool Proceed()
 		{
-			if(requirecompletion)
+			if(requirecompletion && count>0)
 			{
 				util.DialogHandler.OpenDialogWithMenu("Please distribute all points.",new string[]{"OK"},new string[]{"c:0"},Location.BottomMiddle,Layout.Horizontal);
 				return false;
@@ -227,11 +227,11 @@ namespace Pizzarian.disp
 				{
 					int n=values[selected]+change[selected];
 					int a=n+c;
-					if(count>0) if(((c<0 && a<minvalue) || (c>0 && a>maxvalue))) return false;
+					if(count>=0) if(((c<0 && a<minvalue) || (c>0 && a>maxvalue))) return false;
 					if(count==-1 && c>0 && a>maxvalue) change[selected]=minvalue+(a-maxvalue-1);
 					else if(count==-1 && c<0 && a<minvalue) change[selected]=maxvalue-(minvalue-a-1);
 					else change[selected]+=c;
-					if(count>0) count-=c;
+					if(count>=0) count-=c;
 				}
 			}
 			else
