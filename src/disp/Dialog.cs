@@ -147,7 +147,7 @@ namespace Pizzarian.disp
 			if (CurrentPage.IsPrinting)
 			{
 				CurrentPage.Skip();
-				complete = true;
+				complete = IsOnLastPage;
 			}
 			else
 			{
@@ -196,6 +196,7 @@ namespace Pizzarian.disp
 			DialogBox d = new DialogBox(newpages, pos, outersize);
 			if (hasbackground)
 				d.SetBackground(graphset, graphsize);
+			d.ShowBackground = hasbackground;
 			d.SetJustification(justification);
 			d.SetSpeed(speed);
 			return d;
@@ -203,7 +204,7 @@ namespace Pizzarian.disp
 
 		public override void update(double time)
 		{
-			if (CurrentPage.IsPrinting && tick % (64 / speed) == 0)
+			if (CurrentPage.IsPrinting && tick % (64 / MathHelper.Clamp(speed, 1, 64)) == 0)
 				CurrentPage.Next();
 			else if (!CurrentPage.IsPrinting && curpage == pages.Length - 1)
 				complete = true;
