@@ -482,6 +482,10 @@ namespace Pizzarian.disp
                     }
                     temp[i + offset] = items[i];
                 }
+                if (offset == 0)
+                {
+                    temp[items.Length] = new MenuItem(this, Point.Zero, item, action, description);
+                }
             }
             else
             {
@@ -745,7 +749,7 @@ namespace Pizzarian.disp
             Int32 rdiff = i - selected;
             selected = i;
             SetCursorPos();
-            if (SelectedItem.HasDescription)
+            if (SelectedItem.HasDescription && desccontainer != null)
             {
                 desccontainer.SetText(SelectedItem.Description, true);
             }
@@ -989,7 +993,7 @@ namespace Pizzarian.disp
         }
         public void UpdateDescription()
         {
-            if (SelectedItem.HasDescription)
+            if (SelectedItem.HasDescription && desccontainer != null)
             {
                 desccontainer.SetText(SelectedItem.Description, true);
             }
@@ -1180,7 +1184,7 @@ namespace Pizzarian.disp
                         batch.DrawString(DialogHandler.SmallFont, DialogHandler.DOWN, new Vector2(InnerBounds.Right - 7, InnerBounds.Bottom - 4), TheGame.DARKER);
                     }
                 }
-                if (SelectedItem.HasDescription)
+                if (SelectedItem.HasDescription && desccontainer != null)
                 {
                     desccontainer.draw(viewport, batch);
                 }

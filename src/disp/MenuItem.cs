@@ -278,6 +278,8 @@ namespace Pizzarian.disp
         public void Toggle()
         {
             disabled = !disabled;
+            if (type == MenuItemType.Image)
+                image.SetBackgroundColor(disabled ? TheGame.LIGHT : TheGame.LIGHTER);
         }
         public string GetValue()
         {
