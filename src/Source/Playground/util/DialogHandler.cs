@@ -293,6 +293,9 @@ namespace Pizzarian.util
     {
       speed = s;
 
+      if (current != null)
+        current.SetSpeed(speed);
+
       foreach (DialogBox db in dialogs)
         db.SetSpeed(speed);
     }
@@ -649,8 +652,13 @@ namespace Pizzarian.util
 
       for (int n = text.IndexOf(VNOTE); n >= 0; n = text.IndexOf(VNOTE, n + 1))
       {
-        vn = text.IndexOf(' ', n);
-        vn = (vn == -1 ? text.Length : vn);
+        if (n + 3 >= text.Length)
+          break;
+
+        // the note's argument is its digits and colons
+        vn = n + 3;
+        while (vn < text.Length && (Char.IsDigit(text[vn]) || text[vn] == ':'))
+          vn++;
 
         c = text.Substring(n + 1, 1);
         a = text.Substring(n + 3, vn - n - 3);
