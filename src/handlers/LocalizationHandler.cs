@@ -13,6 +13,10 @@ namespace Pizzarian.util
         //true if the tutorial phrases are already loaded for the current language
         private static bool tutorialloaded;
 
+        //the controls the loaded phrases name (keyboard or gamepad, arrow keys or number pad)
+        private static string controls;
+        private static string Controls { get { return InputHandler.UsingGamepad + " " + InputHandler.UsingGamepadDefaults + " " + TheGame.USENUMPAD; } }
+
         //collection of phrases
         private static Dictionary<String, String> phrases = new Dictionary<String, String>();
 
@@ -22,6 +26,7 @@ namespace Pizzarian.util
             if (phrasesloaded)
                 return;
             phrasesloaded = true;
+            controls = Controls;
             switch (TheGame.LANGUAGE)
             {
                 case Language.English:
@@ -316,6 +321,16 @@ namespace Pizzarian.util
         //Return the full-length phrase with the respective id
         public static string GetPhrase(string id)
         {
+            //phrases naming keys or buttons are loaded again when the controls have changed
+            if (phrasesloaded && controls != Controls)
+            {
+                bool tutorial = tutorialloaded;
+                phrases.Clear();
+                phrasesloaded = tutorialloaded = false;
+                LoadBasicPhrases();
+                if (tutorial)
+                    LoadTutorialPhrases();
+            }
             return phrases[id];
         }
 
@@ -328,7 +343,7 @@ namespace Pizzarian.util
         //Return the full-length phrase with the respective id, replacing the parameters
         public static string GetPhrase(string id, params string[] parameters)
         {
-            string result = phrases[id];
+            string result = GetPhrase(id);
             for (int ix = 0; ix < parameters.Length; ix++)
             {
                 result = result.Replace("%" + ix, parameters[ix]);
