@@ -63,7 +63,7 @@ namespace Pizzarian.disp
 		{
 			string[] d=new string[lines.Length-1];
 			char[][] l=new char[lines.Length-1][];
-			fulltext=fulltext.Substring(display[0].Length);
+			fulltext=fulltext.Substring(Math.Min(lines[0].Length+1,fulltext.Length));
 			for(int i=1;i<display.Length;i++)
 			{
 				d[i-1]=display[i];
@@ -78,7 +78,7 @@ namespace Pizzarian.disp
 			end=end>display.Length-1?display.Length-1:end;
 			start=start>end?end:start;
 			string s="";
-			for(int i=start;i<end;i++) s+=display[i] + '\n';
+			for(int i=start;i<=end;i++) s+=display[i] + '\n';
 			return s;
 		}
 		public void Print()

@@ -132,21 +132,25 @@ namespace Pizzarian.disp
                 {
                     list[i + counter] = "f:TEAdd`" + char.ConvertFromUtf32(ascii + i);
                 }
+                counter += 15;
                 ascii = 58;
                 for (int i = 0; i < 7; i++)
                 {
                     list[i + counter] = "f:TEAdd`" + char.ConvertFromUtf32(ascii + i);
                 }
+                counter += 7;
                 ascii = 91;
                 for (int i = 0; i < 6; i++)
                 {
                     list[i + counter] = "f:TEAdd`" + char.ConvertFromUtf32(ascii + i);
                 }
+                counter += 6;
                 ascii = 123;
                 for (int i = 0; i < 4; i++)
                 {
                     list[i + counter] = "f:TEAdd`" + char.ConvertFromUtf32(ascii + i);
                 }
+                counter += 4;
             }
             list[counter] = "f:TEAdd` ";
             list[counter+1] = "f:TEBack`" + Displayable.reserveduid;
