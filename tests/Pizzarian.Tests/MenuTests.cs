@@ -16,9 +16,17 @@ namespace Pizzarian.Tests
         readonly GameFixture fixture;
         public MenuTests(GameFixture f) { fixture = f; }
 
+        // ends a mission a test launched, as the pause menu does, and lets the level tally it
+        void EndMission()
+        {
+            fixture.Do(() => { if (fixture.Level.CurrentMission != null) fixture.Level.EndMission(); });
+            Assert.True(fixture.StepUntil(() => fixture.Level.CurrentMission == null, 3000), "tally");
+        }
+
         // loads the level and waits for its actor to open the menu
         T Reach<T>(string level) where T : Menu
         {
+            EndMission();
             fixture.Do(() => { DialogHandler.CloseAll(); DialogHandler.TutorialClear(); TheGame.RequestLevelLoad(level); });
             Assert.True(fixture.StepUntil(() => DialogHandler.CurrentDialog is T, 1200), typeof(T).Name + " did not open in " + level);
             T menu = null;
@@ -192,6 +200,102 @@ namespace Pizzarian.Tests
             fixture.Step(1);
 
             AssertGreyedOutByPrice(d => all.Single(u => d.StartsWith(u.Name + ": $")).MSRP);
+        }
+
+        [Fact]
+        public void BombsPlacedInTheBayLeaveTheInventoryOnce()
+        {
+            int stack = 0;
+            fixture.Do(() =>
+            {
+                DataStore.SetPlayerCurrency(1000000);
+                DataStore.RemoveItemFromInventory("Bomb", DataStore.GetInventoryItemCount("Bomb"));
+                stack = DataStore.GetItem("Bomb").MaxCount;
+                DataStore.AddItemToInventory("Bomb", stack + 1);
+            });
+            Reach<PizzariaMenu>("Pizzarian");
+
+            Pick(2);                    // Launch!
+            fixture.Do(() =>
+            {
+                if (!(DialogHandler.CurrentDialog is NumberMenu)) { Menu m = (Menu)DialogHandler.CurrentDialog; m.SetSelect(0); m.SelectedItem.ExecuteActions(); }
+                NumberMenu moons = (NumberMenu)DialogHandler.CurrentDialog;
+                for (int i = 0; i < moons.ItemCount; i++) { moons.SetSelect(i); while (moons.ChangePoints(-1)) ; }
+                moons.SetSelect(0);
+                moons.ChangePoints(1);      // one pizza, so the bay has empty slots
+                DialogHandler.Proceed();
+                DialogHandler.Proceed();    // pizzas to print
+                Menu bay = (Menu)DialogHandler.CurrentDialog;
+                bay.SelectedItem.ExecuteActions();  // the first empty slot
+                Menu choice = (Menu)DialogHandler.CurrentDialog;
+                for (int i = 0; i < choice.ItemCount && !choice.SelectedItem.Description.StartsWith("Bomb"); i++) choice.SetSelect(i);
+                choice.SelectedItem.ExecuteActions();   // a full stack of bombs
+                Assert.Equal(1, DataStore.GetInventoryItemCount("Bomb"));
+            });
+            fixture.Step(1);
+            fixture.Do(() => { Menu bay = (Menu)DialogHandler.CurrentDialog; bay.SetSelect(bay.ItemCount - 1); bay.SelectedItem.ExecuteActions(); });
+            Pick(0);                    // Yes, begin deliveries
+
+            fixture.Do(() => Assert.Equal(1, DataStore.GetInventoryItemCount("Bomb")));
+            Assert.True(fixture.StepUntil(() => fixture.Level.CurrentMission != null, 1200));
+            EndMission();
+        }
+
+        [Fact]
+        public void PointsDistributedInFullCanBeAcceptedAndTakenBack()
+        {
+            fixture.Do(() =>
+            {
+                DialogHandler.CloseAll();
+                NumberMenu menu = new NumberMenu(new string[] { "a", "b" }, new int[] { 1, 1 }, new string[] { "", "" }, 2, 0, 9, Point.Zero, new Point(172, 80));
+                DialogHandler.OpenMenu(menu);
+                Assert.True(menu.ChangePoints(1));
+                Assert.True(menu.ChangePoints(1));
+                Assert.Equal(0, menu.CurrentCount);
+                Assert.True(menu.Proceed());
+                Assert.Same(menu, DialogHandler.CurrentDialog);
+
+                Assert.True(menu.ChangePoints(-1));
+                Assert.Equal(1, menu.CurrentCount);
+                Assert.Equal(1, menu.Changes[0]);
+                DialogHandler.CloseAll();
+            });
+        }
+
+        [Fact]
+        public void DeliveriesBeyondTheCountStartAtZero()
+        {
+            fixture.Do(() =>
+            {
+                string[] names = { "a", "b", "c" }, none = { "", "", "" };
+                NumberMenu plain = new NumberMenu(names, new int[] { 5, 5, 5 }, none, false, 0, 6, Point.Zero, new Point(172, 80));
+                NumberMenu described = new NumberMenu(names, new int[] { 5, 5, 5 }, none, names, new Rectangle(0, 100, 200, 40), false, 0, 6, Point.Zero, new Point(172, 80));
+                Assert.Equal(new int[] { 5, 1, 0 }, plain.Changes);
+                Assert.Equal(new int[] { 5, 1, 0 }, described.Changes);
+            });
+        }
+
+        [Fact]
+        public void ItemsWithDescriptionsAddedFirstAndLastToAMenuWithoutThem()
+        {
+            fixture.Do(() =>
+            {
+                DialogHandler.CloseAll();
+                Image[] icons = new Image[3];
+                for (int i = 0; i < 3; i++) { icons[i] = new Image(Loader.LoadTexture("Icons"), 0, 0); icons[i].SetSource(i * 32, 256, 32, 32); }
+                Menu menu = new Menu(new Image[] { icons[0] }, new string[] { "" }, Menu.Layout.Horizontal, Point.Zero, new Point(200, 60));
+                DialogHandler.OpenMenu(menu);
+
+                menu.AddItem(0, icons[1], "", "first");
+                menu.AddItem(menu.ItemCount, icons[2], "", "last");
+
+                Assert.Equal(3, menu.ItemCount);
+                Assert.Equal("first", menu.SelectedItem.Description);
+                menu.SetSelect(2);
+                Assert.Equal("last", menu.SelectedItem.Description);
+            });
+            fixture.Step(1);
+            fixture.Do(() => DialogHandler.CloseAll());
         }
 
         [Fact]
