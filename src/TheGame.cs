@@ -611,7 +611,7 @@ namespace Pizzarian
         protected override void Draw(GameTime gameTime)
         {
             GraphicsDevice.Clear(DARKER);
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, RasterizerState.CullNone, null, Matrix.CreateScale(SCREENMULTIPLIER));
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, RasterizerState.CullNone, null, Matrix.CreateScale(FULLSCREEN ? FULLSCREENMULTIPLIER : SCREENMULTIPLIER));
             // main
             level.draw(spriteBatch);
             // overlays

@@ -346,7 +346,7 @@ namespace Pizzarian.disp
 					values[VAL_PARENTID] = DialogHandler.OpenMenu(selection);
 
 					for (int i = -1; i < 10; i++)
-						values[109] = -1;
+						values[110 + i] = -1;
 
 					values[0] = 1;
 				}

@@ -185,14 +185,14 @@ namespace Pizzarian.util
 			{
 				int curdistance = distances[destinations.Length][i];
 				int min = RecurseDistances(distances, destinations, checkstate, i, curdistance, mindistance, 0, bestroute);
-				if (mindistance == -1 || min < mindistance)
+				if (mindistance == -1 || (min != -1 && min < mindistance))
 				{
 					mindistance = min;
 					bestroute[0] = destinations[i];
 				}
 			}
 			// Flipping to get rightmost destination first
-			if (distances[destinations.Length][0] > distances[destinations.Length][bestroute.Length - 1])
+			if (CalculateDistance(COLONY, bestroute[0]) > CalculateDistance(COLONY, bestroute[bestroute.Length - 1]))
 			{
 				int[] reversed = new int[bestroute.Length];
 				for (int i = 1; i <= bestroute.Length; i++)

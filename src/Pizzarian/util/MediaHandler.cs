@@ -7,6 +7,7 @@ namespace Pizzarian.util {
 		private static Dictionary<string, SoundEffectInstance> songs = new Dictionary<string, SoundEffectInstance>();
 		private static List<SoundEffectInstance> soundsplaying = new List<SoundEffectInstance>();
 		private static List<SoundEffectInstance> deadpool = new List<SoundEffectInstance>();
+		private static Dictionary<SoundEffectInstance, string> soundnames = new Dictionary<SoundEffectInstance, string>();
 		private static float mvolume;
 		private static float svolume;
 		private static int tick = 0;
@@ -61,6 +62,7 @@ namespace Pizzarian.util {
 
 		public static bool UnloadSong(string name) {
 			if (songs.ContainsKey(name)) {
+				songs[name].Dispose();
 				songs.Remove(name);
 				return true;
 			} else {
@@ -84,6 +86,7 @@ namespace Pizzarian.util {
 				ji.Volume = svolume;
 				ji.Play();
 				soundsplaying.Add(ji);
+				soundnames.Add(ji, name);
 				return true;
 			} else {
 				return false;
@@ -92,7 +95,7 @@ namespace Pizzarian.util {
 
 		public static void SoundStop(string name) {
 			foreach (SoundEffectInstance s in soundsplaying) {
-				if (s.IsLooped) { s.Stop(); }
+				if (s.IsLooped && soundnames[s] == name) { s.Stop(); }
 			}
 		}
 
@@ -157,6 +160,7 @@ namespace Pizzarian.util {
 			sounds.Clear();
 			songs.Clear();
 			soundsplaying.Clear();
+			soundnames.Clear();
 		}
 
 		public static void Unload() {
@@ -181,6 +185,8 @@ namespace Pizzarian.util {
 
 				foreach (SoundEffectInstance s in deadpool) {
 					soundsplaying.Remove(s);
+					soundnames.Remove(s);
+					s.Dispose();
 				}
 
 				deadpool.Clear();

@@ -770,6 +770,7 @@ namespace Pizzarian.util
 
             if (check)
             {
+                usingdefaults = false;
                 currentfunction++;
                 if (currentfunction == F_MENU) currentfunction++;
                 if (currentfunction == FUNCTIONCOUNT)

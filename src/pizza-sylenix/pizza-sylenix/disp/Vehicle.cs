@@ -76,7 +76,7 @@ namespace Pizzarian.disp {
         public Option EngineMod { get { return enginemod; } }
         public Option Weapon { get { return weapon; } }
 
-        public int CurrentValue { get { return (int)(msrp * MathHelper.Clamp(.8f - miles / 20000 - (2010 - year) / 50, 0.1f, 1f) + paint.MSRP + engine.MSRP + enginemod.MSRP + weapon.MSRP); } }
+        public int CurrentValue { get { return (int)(msrp * MathHelper.Clamp(.8f - miles / 20000 - (2010 - year) / 50f, 0.1f, 1f) + paint.MSRP + engine.MSRP + enginemod.MSRP + weapon.MSRP); } }
 
         public float TotalMass { get { return mass + engine.Mass + enginemod.Mass + weapon.Mass; } }
         public float Acceleration { get { return (50 + (engine.Power - 50) / 3 + enginemod.Power) * (1 + enginemod.Boost); } }
@@ -145,7 +145,7 @@ namespace Pizzarian.disp {
             int delta = this.MaxDurability;
             enginemod = em;
             enginemod.Equip();
-            bayitems = new Item[BayCapacity];
+            Array.Resize(ref bayitems, BayCapacity);
             this.curdurability += MaxDurability - delta;
         }
 
@@ -236,7 +236,7 @@ namespace Pizzarian.disp {
             return CalculateRepairEstimate(MaxDurability - curdurability);
         }
         public int CalculateRepairEstimate(int damage) {
-            return (int)((1f*damage) / maxdurability * (this.CurrentValue / 20f));
+            return (int)((1f*damage) / MaxDurability * (this.CurrentValue / 20f));
         }
         //reset tripmeter after driving to another location
         public void ResetTripMeter()
