@@ -325,7 +325,7 @@ namespace Pizzarian
             {
                 // check for any connected gamepads, existing or new
                 bool connectedgamepad = false;
-                for (PlayerIndex i = 0; i <= PlayerIndex.Three; i++)
+                for (PlayerIndex i = 0; i <= PlayerIndex.Four; i++)
                 {
                     // if a gamepad is connected
                     if (GamePad.GetState(i).IsConnected)
@@ -653,7 +653,7 @@ namespace Pizzarian
             else if (Overlay.TransitionedOut && loadwaiter == null)
             {
                 MediaHandler.LoadSong("ShipShopBeat", Content.Load<SoundEffect>("ShipShopBeat"));
-                Camera.SetDestination(Point.Zero);
+                Camera.SetDestination(requestedlevelposition);
                 DataStore.ClearActors();
                 if (DialogHandler.Chatter != null) { DialogHandler.Chatter.Close(); }
                 level.Load(requestedlevelname);

@@ -489,6 +489,7 @@ namespace Pizzarian.disp
             while (m.CurrentPosition < currentmoon)
             {
                 m.NextMoon();
+                m.battle = false;
             }
             while (m.PizzasDelivered < delivered)
             {

@@ -78,7 +78,7 @@ namespace Pizzarian.disp
 					if (DialogHandler.Chatter == null)
 					{
 						values[1] = 2;
-						values[0] = 1;
+						values[0] = 3;
 						return;
 					}
 

@@ -993,7 +993,7 @@ namespace Pizzarian.disp
 			a.Load();
 			foreach (Pixelwork p in this.effects)
 			{
-				a.AddEffect(p, p.Offset);
+				a.AddEffect((Pixelwork)p.duplicate(), p.Offset, p.FollowsTarget);
 			}
 			return a;
 		}

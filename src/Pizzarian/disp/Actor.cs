@@ -829,6 +829,7 @@ namespace Pizzarian.disp
                 case 64:
                     this.SetBaseSource(4 * 32, 0);
                     this.Turn(Direction.Right);
+                    StopEffect(this.values[VAL_WEAPONEFFECT]);
                     Pixelwork p4 = DataStore.GetPixelwork(23);
                     p4.SetSize(8);
                     this.values[VAL_WEAPONEFFECT] = this.AddEffect(p4, new Point(-8, -4));

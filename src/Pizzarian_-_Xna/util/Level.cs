@@ -436,7 +436,7 @@ namespace Pizzarian.util
 
                                             offs = Randomize.GetInt(25, depth / 2);
 
-                                            while (!CheckForRoads(roadtiles, i, j - offs) && j - offs > 20 && roadtiles[i, j - offs].X != 0 && roadtiles[i, j - offs].Y != 0 && detailtiles[i, j - offs].X == 0 && detailtiles[i, j - offs].Y == 0 && detailtiles[i - 1, j - offs].X == 0 && detailtiles[i - 1, j - offs].Y == 0 && detailtiles[i, j - offs + 1].X == 0 && detailtiles[i, j - offs + 1].Y == 0 && detailtiles[i - 1, j - offs].X == 0 && detailtiles[i - 1, j - offs + 1].Y == 0)
+                                            while (j - offs > 20 && !(CheckForRoads(roadtiles, i, j - offs) && roadtiles[i, j - offs].X == 0 && roadtiles[i, j - offs].Y == 0 && detailtiles[i, j - offs].X == 0 && detailtiles[i, j - offs].Y == 0 && detailtiles[i - 1, j - offs].X == 0 && detailtiles[i - 1, j - offs].Y == 0 && detailtiles[i, j - offs + 1].X == 0 && detailtiles[i, j - offs + 1].Y == 0 && detailtiles[i - 1, j - offs].X == 0 && detailtiles[i - 1, j - offs + 1].Y == 0))
                                             {
                                                 offs++;
                                             }

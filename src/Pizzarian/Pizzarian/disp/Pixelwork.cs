@@ -375,6 +375,7 @@ namespace Pizzarian.disp
 
         //==================Properties==================\\
         public Point Offset { get { return offset; } }
+        public bool FollowsTarget { get { return followtarget; } }
         public float Acceleration { get { return acceleration; } }
         public bool PixelsAreCollidable { get { return collidable; } set { collidable = value; } }
 

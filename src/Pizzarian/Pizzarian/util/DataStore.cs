@@ -1101,7 +1101,7 @@ namespace Pizzarian.util
                         break;
                 }
 
-                DataStore.items[i] = new disp.Item(id, nm, nm.Substring(1), ds, price, strength);
+                DataStore.items[i] = new disp.Item(id, nm, nm.Substring(0, 1), ds, price, strength);
             }
 
             DataStore.items[itms.Length] = new disp.Item(6, "Repair Drone", "R", "A small robot that can repair your ship while you're on a mission.", 500, 1);

@@ -8,7 +8,7 @@ namespace Pizzarian.util
     /// </summary>
     static class Randomize
     {
-        static Random Generate = new Random(DateTime.Now.Second);
+        static Random Generate = new Random();
 
         #region Random Number Generators
         /// <summary>

@@ -300,7 +300,7 @@ namespace Pizzarian.disp
 				{
 					yd = ydif < 0 ? 1 : -1;
 				}
-				if(xd != 0 && yd != 0)
+				if(xd != 0 || yd != 0)
 				{
 					Force(xd, yd);
 					return;
@@ -442,7 +442,7 @@ namespace Pizzarian.disp
 				{
 					yd = ydif < 0 ? 1 : -1;
 				}
-				if(xd != 0 && yd != 0)
+				if(xd != 0 || yd != 0)
 				{
 					Force(xd, yd);
 					return;
