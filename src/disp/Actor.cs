@@ -95,7 +95,7 @@ namespace Pizzarian.disp
 					}
 
 					// 64/TextSpeed is the number of frames it takes to turn a character
-					if (values[1] > 64 / MathHelper.Clamp(DialogHandler.TextSpeed, 1, 64) * DialogHandler.Chatter.CurrentPage.FullText.Length * 8)
+					if (values[1] > 64 / DialogHandler.TextSpeed * DialogHandler.Chatter.CurrentPage.FullText.Length * 8)
 					{
 						DialogHandler.Chatter.Close();
 						values[1] = 0;

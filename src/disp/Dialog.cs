@@ -115,7 +115,7 @@ namespace Pizzarian.disp
 		// Setters
 		public void SetFont(SpriteFont f) { font = f; fontcolor = Color.White; }
 		public void SetFont(SpriteFont f, Color fc) { font = f; fontcolor = fc; }
-		public void SetSpeed(int s) { speed = s; }
+		public void SetSpeed(int s) { speed = MathHelper.Clamp(s, 1, 64); }
 		public void SetBackground(Texture2D graphic, Point size) { graphset = graphic; graphsize = size; hasbackground = true; }
 		public void SetJustification(Justification j) { justification = j; }
 		public void SetPadding(int top, int right, int bottom, int left) { paddingtl = new Point(left, top); paddingbr = new Point(right, bottom); }
@@ -204,7 +204,7 @@ namespace Pizzarian.disp
 
 		public override void update(double time)
 		{
-			if (CurrentPage.IsPrinting && tick % (64 / MathHelper.Clamp(speed, 1, 64)) == 0)
+			if (CurrentPage.IsPrinting && tick % (64 / speed) == 0)
 				CurrentPage.Next();
 			else if (!CurrentPage.IsPrinting && curpage == pages.Length - 1)
 				complete = true;

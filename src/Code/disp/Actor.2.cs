@@ -329,7 +329,7 @@ namespace Pizzarian.disp
                         else { face = Face.Base; }
                         ++values[1];
                     }
-                    if (values[1] > 64 / MathHelper.Clamp(DialogHandler.TextSpeed, 1, 64) * DialogHandler.Chatter.CurrentPage.FullText.Length * 8)
+                    if (values[1] > 64 / DialogHandler.TextSpeed * DialogHandler.Chatter.CurrentPage.FullText.Length * 8)
                     {
                         DialogHandler.Chatter.Close();
                         values[1] = 0; values[0] = 1;

@@ -291,7 +291,7 @@ namespace Pizzarian.util
 
     public static void SetTextSpeed(int s)
     {
-      speed = s;
+      speed = MathHelper.Clamp(s, 1, 64);
 
       if (current != null)
         current.SetSpeed(speed);
