@@ -66,27 +66,27 @@ namespace Pizzarian.disp
             this.mapsize = tc;
             this.animate = (this.animatedtiles.X > 0) || (this.animatedtiles.Y > 0);
             this.displaysize = new Point(this.mapsize.X * this.graphsize.X, this.mapsize.Y * this.graphsize.Y);
-            int length = (int) Math.Ceiling((double) (((double) this.displaysize.X) / 2048.0));
-            int num2 = (int) Math.Ceiling((double) (((double) this.displaysize.Y) / 2048.0));
-            int num3 = 0x800 / this.graphsize.X;
-            int num4 = 0x800 / this.graphsize.Y;
+            int sx = (int) Math.Ceiling(this.displaysize.X / MAXTEXSIZE);
+            int sy = (int) Math.Ceiling(this.displaysize.Y / MAXTEXSIZE);
+            int spanx = 2048 / this.graphsize.X;
+            int spany = 2048 / this.graphsize.Y;
             this.frame = 0;
-            this.display = new RenderTarget2D[length, num2][];
-            this.displaydata = new int[length, num2][][];
-            for (int i = 0; i < num2; i++)
+            this.display = new RenderTarget2D[sx, sy][];
+            this.displaydata = new int[sx, sy][][];
+            for (int i = 0; i < sy; i++)
             {
-                int num6 = i * num4;
-                int num7 = (this.mapsize.Y < num4) ? this.mapsize.Y : (((i + 1) * num4) > this.mapsize.Y) ? this.mapsize.Y : ((i + 1) * num4);
-                for (int j = 0; j < length; j++)
+                int starty = i * spany;
+                int endy = (this.mapsize.Y < spany) ? this.mapsize.Y : (((i + 1) * spany) > this.mapsize.Y) ? this.mapsize.Y : ((i + 1) * spany);
+                for (int j = 0; j < sx; j++)
                 {
-                    this.display[j, i] = new RenderTarget2D[4];
-                    this.displaydata[j, i] = new int[4][];
-                    int num9 = j * num3;
-                    int num10 = (this.mapsize.X < num3) ? this.mapsize.X : (((j + 1) * num3) > this.mapsize.X) ? this.mapsize.X : ((j + 1) * num3);
-                    for (int k = 0; k < 4; k++)
+                    this.display[j, i] = new RenderTarget2D[MAXFRAMES];
+                    this.displaydata[j, i] = new int[MAXFRAMES][];
+                    int startx = j * spanx;
+                    int endx = (this.mapsize.X < spanx) ? this.mapsize.X : (((j + 1) * spanx) > this.mapsize.X) ? this.mapsize.X : ((j + 1) * spanx);
+                    for (int k = 0; k < MAXFRAMES; k++)
                     {
-                        this.display[j, i][k] = new RenderTarget2D(Loader.GraphicsDevice, (this.displaysize.X <= 2048.0) ? this.displaysize.X : ((j < (length - 1)) ? 0x800 : (this.displaysize.X - ((length - 1) * 0x800))), (this.displaysize.Y <= 2048.0) ? this.displaysize.Y : ((i < (num2 - 1)) ? 0x800 : (this.displaysize.Y - ((num2 - 1) * 0x800))));
-                        this.drawToTarget(this.display[j, i][k], k, num9, num10, num6, num7);
+                        this.display[j, i][k] = new RenderTarget2D(Loader.GraphicsDevice, (this.displaysize.X <= MAXTEXSIZE) ? this.displaysize.X : ((j < (sx - 1)) ? 2048 : (this.displaysize.X - ((sx - 1) * 2048))), (this.displaysize.Y <= MAXTEXSIZE) ? this.displaysize.Y : ((i < (sy - 1)) ? 2048 : (this.displaysize.Y - ((sy - 1) * 2048))));
+                        this.drawToTarget(this.display[j, i][k], k, startx, endx, starty, endy);
                         this.displaydata[j, i][k] = new int[this.display[j, i][k].Width * this.display[j, i][k].Height];
                         this.display[j, i][k].GetData<int>(this.displaydata[j, i][k]);
                     }
@@ -107,11 +107,11 @@ namespace Pizzarian.disp
                 {
                     if (!this.animate || ((this.tiles[j, i].X < this.animatedtiles.X) || (this.tiles[j, i].Y < this.animatedtiles.Y)))
                     {
-                        batch.Draw(this.graphset, new Rectangle(((j * this.graphsize.X) + ((i * this.perspective.Width) % this.perspective.X)) % 0x800, ((i * this.graphsize.Y) - (i * this.perspective.Height)) % 0x800, this.graphsize.X, this.graphsize.Y), new Rectangle(this.tiles[j, i].X * this.graphsize.X, this.tiles[j, i].Y * this.graphsize.Y, this.graphsize.X, this.graphsize.Y), Color.White);
+                        batch.Draw(this.graphset, new Rectangle(((j * this.graphsize.X) + ((i * this.perspective.Width) % this.perspective.X)) % 2048, ((i * this.graphsize.Y) - (i * this.perspective.Height)) % 2048, this.graphsize.X, this.graphsize.Y), new Rectangle(this.tiles[j, i].X * this.graphsize.X, this.tiles[j, i].Y * this.graphsize.Y, this.graphsize.X, this.graphsize.Y), Color.White);
                     }
                     else if ((this.tiles[j, i].X >= this.animatedtiles.X) && (this.tiles[j, i].Y >= this.animatedtiles.Y))
                     {
-                        batch.Draw(this.graphset, new Rectangle(((j * this.graphsize.X) + ((i * this.perspective.Width) % this.perspective.X)) % 0x800, ((i * this.graphsize.Y) - (i * this.perspective.Height)) % 0x800, this.graphsize.X, this.graphsize.Y), new Rectangle((this.tiles[j, i].X * this.graphsize.X) + (this.graphsize.X * f), this.tiles[j, i].Y * this.graphsize.Y, this.graphsize.X, this.graphsize.Y), Color.White);
+                        batch.Draw(this.graphset, new Rectangle(((j * this.graphsize.X) + ((i * this.perspective.Width) % this.perspective.X)) % 2048, ((i * this.graphsize.Y) - (i * this.perspective.Height)) % 2048, this.graphsize.X, this.graphsize.Y), new Rectangle((this.tiles[j, i].X * this.graphsize.X) + (this.graphsize.X * f), this.tiles[j, i].Y * this.graphsize.Y, this.graphsize.X, this.graphsize.Y), Color.White);
                     }
                 }
             }
@@ -127,15 +127,15 @@ namespace Pizzarian.disp
 
         public override void draw(Rectangle viewport, SpriteBatch batch)
         {
-            int num = (int) (((double) viewport.Left) / 2048.0);
-            int num2 = ((int) (((double) viewport.Right) / 2048.0)) - ((((double) viewport.Right) % 2048.0) == 0.0 ? 1 : 0);
-            int num3 = (int) (((double) viewport.Top) / 2048.0);
-            int num4 = ((int) (((double) viewport.Bottom) / 2048.0)) - ((((double) viewport.Bottom) % 2048.0) == 0.0 ? 1 : 0);
-            for (int i = num3; i <= num4; i++)
+            int firstx = (int) (viewport.Left / MAXTEXSIZE);
+            int lastx = ((int) (viewport.Right / MAXTEXSIZE)) - ((viewport.Right % MAXTEXSIZE) == 0.0 ? 1 : 0);
+            int firsty = (int) (viewport.Top / MAXTEXSIZE);
+            int lasty = ((int) (viewport.Bottom / MAXTEXSIZE)) - ((viewport.Bottom % MAXTEXSIZE) == 0.0 ? 1 : 0);
+            for (int i = firsty; i <= lasty; i++)
             {
-                int num6 = (int) (viewport.Y - (i * 2048.0));
-                int num7 = (num6 < 0) ? Math.Abs(num6) : 0;
-                for (int j = num; j <= num2; j++)
+                int localy = (int) (viewport.Y - (i * MAXTEXSIZE));
+                int clipy = (localy < 0) ? Math.Abs(localy) : 0;
+                for (int j = firstx; j <= lastx; j++)
                 {
                     if (this.display[j, i][this.frame].IsContentLost)
                     {
@@ -144,11 +144,11 @@ namespace Pizzarian.disp
                     }
                     if ((this.autoscroll.X == 0) && (this.autoscroll.Y == 0))
                     {
-                        int num9 = (int) (viewport.X - (j * 2048.0));
-                        int num10 = (num9 < 0) ? Math.Abs(num9) : 0;
-                        Point point = new Point((num9 / this.distance) - this.offset.X, (num6 / this.distance) - this.offset.Y);
-                        Point point2 = new Point(((point.X + viewport.Width) > this.display[j, i][this.frame].Width) ? (viewport.Width - ((viewport.Width + point.X) - this.display[j, i][this.frame].Width)) : viewport.Width, ((point.Y + viewport.Height) > this.display[j, i][this.frame].Height) ? (viewport.Height - ((viewport.Height + point.Y) - this.display[j, i][this.frame].Height)) : viewport.Height);
-                        batch.Draw(this.display[j, i][this.frame], new Rectangle(num10, num7, point2.X, point2.Y), new Rectangle(num10 + point.X, num7 + point.Y, point2.X, point2.Y), Color.White);
+                        int localx = (int) (viewport.X - (j * MAXTEXSIZE));
+                        int clipx = (localx < 0) ? Math.Abs(localx) : 0;
+                        Point source = new Point((localx / this.distance) - this.offset.X, (localy / this.distance) - this.offset.Y);
+                        Point size = new Point(((source.X + viewport.Width) > this.display[j, i][this.frame].Width) ? (viewport.Width - ((viewport.Width + source.X) - this.display[j, i][this.frame].Width)) : viewport.Width, ((source.Y + viewport.Height) > this.display[j, i][this.frame].Height) ? (viewport.Height - ((viewport.Height + source.Y) - this.display[j, i][this.frame].Height)) : viewport.Height);
+                        batch.Draw(this.display[j, i][this.frame], new Rectangle(clipx, clipy, size.X, size.Y), new Rectangle(clipx + source.X, clipy + source.Y, size.X, size.Y), Color.White);
                     }
                     else
                     {
@@ -162,24 +162,24 @@ namespace Pizzarian.disp
                         {
                             y += this.displaysize.Y;
                         }
-                        int num13 = ((x >= 0) && ((x + viewport.Width) <= this.displaysize.X)) ? 0 : ((x + viewport.Width) % this.displaysize.X);
-                        int num14 = ((y >= 0) && ((y + viewport.Height) <= this.displaysize.Y)) ? 0 : ((y + viewport.Height) % this.displaysize.Y);
+                        int wrapx = ((x >= 0) && ((x + viewport.Width) <= this.displaysize.X)) ? 0 : ((x + viewport.Width) % this.displaysize.X);
+                        int wrapy = ((y >= 0) && ((y + viewport.Height) <= this.displaysize.Y)) ? 0 : ((y + viewport.Height) % this.displaysize.Y);
                         if (this.loopx && this.loopy)
                         {
-                            batch.Draw(this.display[j, i][this.frame], new Rectangle(0, 0, viewport.Width - num13, viewport.Height - num14), new Rectangle(x, y, viewport.Width - num13, viewport.Height - num14), Color.White);
-                            batch.Draw(this.display[j, i][this.frame], new Rectangle(viewport.Width - num13, 0, num13, viewport.Height - num14), new Rectangle(0, y, num13, viewport.Height - num14), Color.White);
-                            batch.Draw(this.display[j, i][this.frame], new Rectangle(0, viewport.Height - num14, viewport.Width - num13, num14), new Rectangle(x, 0, viewport.Width - num13, num14), Color.White);
-                            batch.Draw(this.display[j, i][this.frame], new Rectangle(viewport.Width - num13, viewport.Height - num14, num13, num14), new Rectangle(0, 0, num13, num14), Color.White);
+                            batch.Draw(this.display[j, i][this.frame], new Rectangle(0, 0, viewport.Width - wrapx, viewport.Height - wrapy), new Rectangle(x, y, viewport.Width - wrapx, viewport.Height - wrapy), Color.White);
+                            batch.Draw(this.display[j, i][this.frame], new Rectangle(viewport.Width - wrapx, 0, wrapx, viewport.Height - wrapy), new Rectangle(0, y, wrapx, viewport.Height - wrapy), Color.White);
+                            batch.Draw(this.display[j, i][this.frame], new Rectangle(0, viewport.Height - wrapy, viewport.Width - wrapx, wrapy), new Rectangle(x, 0, viewport.Width - wrapx, wrapy), Color.White);
+                            batch.Draw(this.display[j, i][this.frame], new Rectangle(viewport.Width - wrapx, viewport.Height - wrapy, wrapx, wrapy), new Rectangle(0, 0, wrapx, wrapy), Color.White);
                         }
                         else if (this.loopx)
                         {
-                            batch.Draw(this.display[j, i][this.frame], new Rectangle(0, 0, viewport.Width - num13, viewport.Height), new Rectangle(x, y, viewport.Width - num13, viewport.Height), Color.White);
-                            batch.Draw(this.display[j, i][this.frame], new Rectangle(viewport.Width - num13, 0, num13, viewport.Height), new Rectangle(0, y, num13, viewport.Height), Color.White);
+                            batch.Draw(this.display[j, i][this.frame], new Rectangle(0, 0, viewport.Width - wrapx, viewport.Height), new Rectangle(x, y, viewport.Width - wrapx, viewport.Height), Color.White);
+                            batch.Draw(this.display[j, i][this.frame], new Rectangle(viewport.Width - wrapx, 0, wrapx, viewport.Height), new Rectangle(0, y, wrapx, viewport.Height), Color.White);
                         }
                         else if (this.loopy)
                         {
-                            batch.Draw(this.display[j, i][this.frame], new Rectangle(0, 0, viewport.Width, viewport.Height - num14), new Rectangle(x, y, viewport.Width, viewport.Height - num14), Color.White);
-                            batch.Draw(this.display[j, i][this.frame], new Rectangle(0, viewport.Height - num14, viewport.Width, num14), new Rectangle(x, 0, viewport.Width, num14), Color.White);
+                            batch.Draw(this.display[j, i][this.frame], new Rectangle(0, 0, viewport.Width, viewport.Height - wrapy), new Rectangle(x, y, viewport.Width, viewport.Height - wrapy), Color.White);
+                            batch.Draw(this.display[j, i][this.frame], new Rectangle(0, viewport.Height - wrapy, viewport.Width, wrapy), new Rectangle(x, 0, viewport.Width, wrapy), Color.White);
                         }
                         else
                         {
@@ -207,11 +207,9 @@ namespace Pizzarian.disp
             }
             if (this.animate)
             {
-                int num;
-                this.tick = (num = this.tick) + 1;
-                if ((num % 6) == 0)
+                if ((this.tick++ % 6) == 0)
                 {
-                    this.frame = (this.frame == 3) ? 0 : (this.frame + 1);
+                    this.frame = (this.frame == MAXFRAMES - 1) ? 0 : (this.frame + 1);
                 }
             }
         }
