@@ -8,7 +8,7 @@ namespace Pizzarian.disp
         Point framesize;
         int tick;
         float motion;
-        public Animation(int r, int m, Point s) : base()
+        public Animation(int r, int m, Point s)
         {
             framerate = r;
             framecount = m;

@@ -8,12 +8,12 @@ using Pizzarian.util;
 namespace Pizzarian.disp {
     class CompiledMap : Map {
         //METHODS
-        public CompiledMap(Pizzarian.util.Level lvl, int u, string n, int l, int d, Point a, bool lx, bool ly, Point o, Rectangle p, Texture2D g, Point gs, Point tc, Point at) : base(lvl, u, n, l, d, a, lx, ly, o, p, g, gs, tc, at) {
+        public CompiledMap(Level lvl, int u, string n, int l, int d, Point a, bool lx, bool ly, Point o, Rectangle p, Texture2D g, Point gs, Point tc, Point at) : base(lvl, u, n, l, d, a, lx, ly, o, p, g, gs, tc, at) {
         }
 
         public void DrawTilesToDisplay(List<Tile[,]> tilestodraw) {
-            int sx = (int)Math.Ceiling(displaysize.X / (double)MAXTEXSIZE);
-            int sy = (int)Math.Ceiling(displaysize.Y / (double)MAXTEXSIZE);
+            int sx = (int)Math.Ceiling(displaysize.X / MAXTEXSIZE);
+            int sy = (int)Math.Ceiling(displaysize.Y / MAXTEXSIZE);
             int spanx = 2048 / graphsize.X;
             int spany = 2048 / graphsize.Y;
 
@@ -25,8 +25,8 @@ namespace Pizzarian.disp {
                 int endy = mapsize.Y < spany ? mapsize.Y : (j + 1) * spany > mapsize.Y ? mapsize.Y : (j + 1) * spany;
                 
                 for (int i = 0; i < sx; i++) {
-                    this.display[i, j] = new RenderTarget2D[4];
-                    this.displaydata[i, j] = new int[4][];
+                    this.display[i, j] = new RenderTarget2D[MAXFRAMES];
+                    this.displaydata[i, j] = new int[MAXFRAMES][];
 
                     int startx = i * spanx;
                     int endx = mapsize.X < spanx ? mapsize.X : (i + 1) * spanx > mapsize.X ? mapsize.X : (i + 1) * spanx;

@@ -101,18 +101,18 @@ namespace Pizzarian.disp
 
         public override Displayable duplicate()
         {
-            Image image2;
+            Image copy;
             if (this.target != null)
             {
-                image2 = new Image(this.graphset, this.target, this.offset.X, this.offset.Y, this.showborder, this.background);
+                copy = new Image(this.graphset, this.target, this.offset.X, this.offset.Y, this.showborder, this.background);
             }
             else
             {
-                image2 = new Image(this.graphset, this.pos.X, this.pos.Y, this.showborder, this.background);
+                copy = new Image(this.graphset, this.pos.X, this.pos.Y, this.showborder, this.background);
             }
-            image2.SetSource(this.source);
-            image2.SetSubtitle(this.subtitle);
-            return image2;
+            copy.SetSource(this.source);
+            copy.SetSubtitle(this.subtitle);
+            return copy;
         }
 
         public override void draw(Rectangle viewport, SpriteBatch batch)
@@ -127,22 +127,22 @@ namespace Pizzarian.disp
                 batch.Draw(DialogHandler.Border, new Rectangle(this.pos.X, this.pos.Y, 8, 8), new Rectangle(0, 0, 8, 8), Color.White);
                 source = new Rectangle(8, 0, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(this.pos.X + 8, this.pos.Y, width, 8), source, Color.White);
-                source = new Rectangle(0x10, 0, 8, 8);
+                source = new Rectangle(16, 0, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(((this.pos.X + 8) + width), this.pos.Y, 8, 8), source, Color.White);
                 source = new Rectangle(0, 8, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(this.pos.X, this.pos.Y + 8, 8, height), source, Color.White);
-                source = new Rectangle(0x10, 8, 8, 8);
+                source = new Rectangle(16, 8, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(((this.pos.X + 8) + width), this.pos.Y + 8, 8, height), source, Color.White);
-                source = new Rectangle(0, 0x10, 8, 8);
+                source = new Rectangle(0, 16, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(this.pos.X, (this.pos.Y + 8) + height, 8, 8), source, Color.White);
-                source = new Rectangle(8, 0x10, 8, 8);
+                source = new Rectangle(8, 16, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(this.pos.X + 8, (this.pos.Y + 8) + height, width, 8), source, Color.White);
-                source = new Rectangle(0x10, 0x10, 8, 8);
+                source = new Rectangle(16, 16, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(((this.pos.X + 8) + width), (this.pos.Y + 8) + height, 8, 8), source, Color.White);
             }
             if (this.subtitle != "")
             {
-                batch.DrawString(DialogHandler.SmallOutlinedFont, this.subtitle, new Vector2((float) ((this.Bounds.Right - (this.showborder ? 4 : 0)) - DialogHandler.SmallOutlinedFont.MeasureString(this.subtitle).X), (float) (this.Bounds.Bottom - (this.showborder ? 8 : 4))), Color.White);
+                batch.DrawString(DialogHandler.SmallOutlinedFont, this.subtitle, new Vector2((this.Bounds.Right - (this.showborder ? 4 : 0)) - DialogHandler.SmallOutlinedFont.MeasureString(this.subtitle).X, this.Bounds.Bottom - (this.showborder ? 8 : 4)), Color.White);
             }
         }
 
@@ -158,22 +158,22 @@ namespace Pizzarian.disp
                 batch.Draw(DialogHandler.Border, new Rectangle(this.pos.X - offset.X, this.pos.Y - offset.Y, 8, 8), new Rectangle(0, 0, 8, 8), Color.White);
                 source = new Rectangle(8, 0, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle((this.pos.X + 8) - offset.X, this.pos.Y - offset.Y, width, 8), source, Color.White);
-                source = new Rectangle(0x10, 0, 8, 8);
+                source = new Rectangle(16, 0, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(((this.pos.X + 8) + width) - offset.X, this.pos.Y - offset.Y, 8, 8), source, Color.White);
                 source = new Rectangle(0, 8, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(this.pos.X - offset.X, (this.pos.Y + 8) - offset.Y, 8, height), source, Color.White);
-                source = new Rectangle(0x10, 8, 8, 8);
+                source = new Rectangle(16, 8, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(((this.pos.X + 8) + width) - offset.X, (this.pos.Y + 8) - offset.Y, 8, height), source, Color.White);
-                source = new Rectangle(0, 0x10, 8, 8);
+                source = new Rectangle(0, 16, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(this.pos.X - offset.X, ((this.pos.Y + 8) + height) - offset.Y, 8, 8), source, Color.White);
-                source = new Rectangle(8, 0x10, 8, 8);
+                source = new Rectangle(8, 16, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle((this.pos.X + 8) - offset.X, ((this.pos.Y + 8) + height) - offset.Y, width, 8), source, Color.White);
-                source = new Rectangle(0x10, 0x10, 8, 8);
+                source = new Rectangle(16, 16, 8, 8);
                 batch.Draw(DialogHandler.Border, new Rectangle(((this.pos.X + 8) + width) - offset.X, ((this.pos.Y + 8) + height) - offset.Y, 8, 8), source, Color.White);
             }
             if (this.subtitle != "")
             {
-                batch.DrawString(DialogHandler.SmallOutlinedFont, this.subtitle, new Vector2((float) (((this.Bounds.Right - (this.showborder ? 4 : 0)) - DialogHandler.SmallOutlinedFont.MeasureString(this.subtitle).X) - offset.X), (float) ((this.Bounds.Bottom - (this.showborder ? 8 : 4)) - offset.Y)), Color.White);
+                batch.DrawString(DialogHandler.SmallOutlinedFont, this.subtitle, new Vector2(((this.Bounds.Right - (this.showborder ? 4 : 0)) - DialogHandler.SmallOutlinedFont.MeasureString(this.subtitle).X) - offset.X, (this.Bounds.Bottom - (this.showborder ? 8 : 4)) - offset.Y), Color.White);
             }
         }
 

@@ -9,13 +9,13 @@ namespace Pizzarian.disp
         int msrp;
         int maxcount;
         int count;
-        public Item(int id, string n, string c, string d, int j,int mc)
+        public Item(int id, string n, string c, string d, int p, int mc)
         {
             itemid = id;
             name = n;
             idcode = c;
             description = d;
-            msrp = j;
+            msrp = p;
             maxcount = mc;
             count = 0;
         }

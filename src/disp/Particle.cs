@@ -91,11 +91,11 @@ namespace Pizzarian.disp {
 				velocity = new Vector2(move.X * acceleration, move.Y * acceleration);
 			}
 
-			int diffx = pos.X, diffy = pos.Y;
+			int oldx = pos.X, oldy = pos.Y;
 			pos.X += (int)(velocity.X * time + remainder.X);
 			pos.Y += (int)(-velocity.Y * time + remainder.Y);
-			remainder.X += (float)(velocity.X * time) - (pos.X - diffx);
-			remainder.Y += (float)(-velocity.Y * time) - (pos.Y - diffy);
+			remainder.X += (float)(velocity.X * time) - (pos.X - oldx);
+			remainder.Y += (float)(-velocity.Y * time) - (pos.Y - oldy);
 
 			if (target != null) {
 				pos.X -= target.Motion.X;
@@ -170,20 +170,20 @@ namespace Pizzarian.disp {
 			}
 
 			float offangle = 0;
-			float curv = 0;
-			float matan = 0;
+			float x = 0;
+			float y = 0;
 
 			if (life <= 32) {
 				offangle = ((tick - life) % 16) * ((float)Math.PI / 8) * (((tick - life) % 16 < 8) ? 1 : -1);
-				curv = (float)Math.Cos(angle + offangle);
-				matan = -(float)Math.Sin(angle + offangle);
+				x = (float)Math.Cos(angle + offangle);
+				y = -(float)Math.Sin(angle + offangle);
 			} else {
 				offangle = (tick % 16) * ((float)Math.PI / 8) * ((tick % 16 < 8) ? 1 : -1);
-				curv = angle != -((float)Math.PI / 2) ? (float)Math.Cos(angle + offangle) : (float)Math.Cos(angle + ((float)Math.PI / 2)) * ((float)Math.PI / 4);
-				matan = angle != -(float)Math.PI ? -(float)Math.Sin(angle + offangle) : -(float)Math.Sin(angle + ((float)Math.PI / 2)) * ((float)Math.PI / 4);
+				x = angle != -((float)Math.PI / 2) ? (float)Math.Cos(angle + offangle) : (float)Math.Cos(angle + ((float)Math.PI / 2)) * ((float)Math.PI / 4);
+				y = angle != -(float)Math.PI ? -(float)Math.Sin(angle + offangle) : -(float)Math.Sin(angle + ((float)Math.PI / 2)) * ((float)Math.PI / 4);
 			}
 
-			return new Vector2(curv, -matan);
+			return new Vector2(x, -y);
 		}
 
 		public static Vector2 CloudMotion(float angle, int tick, int offset, int life) {

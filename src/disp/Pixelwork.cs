@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Pizzarian.util;
-using Pizzarian.disp;
 
 namespace Pizzarian.disp
 {
@@ -242,16 +241,15 @@ namespace Pizzarian.disp
         }
         public static Color Random(int tick, int offset)
         {
-            int num = (int)Randomize.GetInt(0, 4);
-            switch (num % 4)
+            switch (Randomize.GetInt(0, 4) % 4)
             {
-                case (0):
+                case 0:
                     return TheGame.LIGHTER;
-                case (1):
+                case 1:
                     return TheGame.LIGHT;
-                case (2):
+                case 2:
                     return TheGame.DARK;
-                case (3):
+                case 3:
                 default:
                     return TheGame.DARKER;
             }
@@ -516,7 +514,7 @@ namespace Pizzarian.disp
             {
                 for (int i = 0; i < (int)(mult + left); i++)
                 {
-                    if (count <= 0 && count >= 0)
+                    if (count == 0)
                         break;
                     Particle p = null;
                     if (usepixelcolor)

@@ -73,16 +73,16 @@ namespace Pizzarian.disp
 				#endregion
 				#region Swipe
 				case TransitionStyle.Swipe:
-					int h1=(int)Math.Ceiling((double)h/(double)graphsize.Y);
-					pos.X=(float)Math.Floor((double)f/(double)h1)*graphsize.X;
+					int h1=(int)Math.Ceiling((double)h/graphsize.Y);
+					pos.X=(float)Math.Floor((double)f/h1)*graphsize.X;
 					pos.Y=(f%h1)*graphsize.Y;
 					if(transout && pos.X>w) transitioning=false;
 					break;
 				#endregion
 				#region Checker
 				case TransitionStyle.Checker:
-					int w1=(int)Math.Ceiling((double)w/(double)graphsize.X/2.0);
-					int fe=(int)Math.Ceiling(w1*Math.Ceiling((double)h/(double)graphsize.Y));
+					int w1=(int)Math.Ceiling((double)w/graphsize.X/2.0);
+					int fe=(int)Math.Ceiling(w1*Math.Ceiling((double)h/graphsize.Y));
 					pos.X=((f%w1)*graphsize.X*2)+((f>=fe)?(((f/w1)%2==0)?(h%graphsize.Y>0?graphsize.X:0):(h%graphsize.Y>0?0:graphsize.X)):(((f/w1)%2==0)?0:graphsize.X));
 					pos.Y=((f/w1)*graphsize.Y)-((f>=fe)?(h+((h%graphsize.Y>0)?graphsize.Y-h%graphsize.Y:0)):0);
 					if(transout && f==fe*2) transitioning=false;
@@ -116,8 +116,7 @@ namespace Pizzarian.disp
 		
 		public override Displayable duplicate()
 		{
-			Transition loc=new Transition(style,graphset,color,graphsize.X,speed);
-			return loc;
+			return new Transition(style,graphset,color,graphsize.X,speed);
 		}
 		
 		public override void draw(Rectangle viewport,SpriteBatch batch)

@@ -318,8 +318,7 @@ namespace Pizzarian.util
 
                 if (target != null)
                 {
-                    Rectangle bounds = target.Bounds;
-                    d = new Point(bounds.Center.X - offset.X, target.Bounds.Center.Y - offset.Y);
+                    d = new Point(target.Bounds.Center.X - offset.X, target.Bounds.Center.Y - offset.Y);
                 }
                 else if (destination.X > 0 || destination.Y > 0)
                 {

@@ -51,14 +51,12 @@ namespace Pizzarian.util
 
         private static int[] SwapColors(int[] data, int oldcolor, int newcolor)
         {
-            int count = 0;
             for (int x = 0; x < data.Length; x++)
             {
                 for (int y = 0; y < 4; y++)
                 {
                     if (data[x] == COLORS[oldcolor][y])
                     {
-                        count++;
                         data[x] = COLORS[newcolor][y];
                         break;
                     }
