@@ -43,18 +43,18 @@ namespace Pizzarian.disp {
         }
 
         public void ConfirmQuit() {
-            string mission = LocalizationHandler.GetPhrase("returnconfirm");
+            string question = LocalizationHandler.GetPhrase("returnconfirm");
             string[] options = new string[] {
                 LocalizationHandler.GetPhrase("yes"),
                 LocalizationHandler.GetPhrase("no")
             };
 
-            string[] positions = new string[] {
+            string[] actions = new string[] {
                 "r:0|c:-2",
                 "c:0"
             };
 
-            DialogHandler.OpenDialogWithMenu(mission, options, positions, Location.BottomMiddle, Layout.Horizontal);
+            DialogHandler.OpenDialogWithMenu(question, options, actions, Location.BottomMiddle, Layout.Horizontal);
         }
 
         public override void update(double time) {

@@ -48,14 +48,14 @@ namespace Pizzarian.disp
 
         public void OpenResolutionSelectWindow()
         {
-            List<string> list1 = new List<string>();
-            List<string> list2 = new List<string>();
+            List<string> resolutions = new List<string>();
+            List<string> actions = new List<string>();
 
             int i;
             for (i = 1; i * TheGame.SCREENWIDTH < TheGame.DISPLAYWIDTH && i * TheGame.SCREENHEIGHT < TheGame.DISPLAYHEIGHT; i++)
             {
-                list1.Add((i * TheGame.SCREENWIDTH) + "x" + (i * TheGame.SCREENHEIGHT));
-                list2.Add("8:" + i + "|x:" + returnmap + "|c:-3");
+                resolutions.Add((i * TheGame.SCREENWIDTH) + "x" + (i * TheGame.SCREENHEIGHT));
+                actions.Add("8:" + i + "|x:" + returnmap + "|c:-3");
             }
 
             i--;
@@ -66,10 +66,10 @@ namespace Pizzarian.disp
                 text = "ON";
             }
 
-            list1.Add("Fullscreen " + text);
-            list2.Add("f:0|x:" + returnmap + "|c:-3");
+            resolutions.Add("Fullscreen " + text);
+            actions.Add("f:0|x:" + returnmap + "|c:-3");
 
-            Menu menu = new Menu(list1.ToArray(), list2.ToArray(), Menu.Layout.Vertical, new Point(TheGame.SCREENWIDTH / 2 - 64, 80), new Point(128, 88));
+            Menu menu = new Menu(resolutions.ToArray(), actions.ToArray(), Menu.Layout.Vertical, new Point(TheGame.SCREENWIDTH / 2 - 64, 80), new Point(128, 88));
             menu.IsSkippable = true;
             menu.SetInitiator(this);
             DialogHandler.OpenMenu(menu);
@@ -78,13 +78,13 @@ namespace Pizzarian.disp
         public void OpenControlsMenu()
         {
             string[] ctext;
-            string[] cprov;
+            string[] cactions;
             string[] cdesc;
 
             if (!InputHandler.UsingGamepad)
             {
                 ctext = new string[] { LocalizationHandler.GetPhrase("arrowkeys"), LocalizationHandler.GetPhrase("numpad"), LocalizationHandler.GetPhrase("cancel") };
-                cprov = new string[] { "6:0", "6:1", "c:0" };
+                cactions = new string[] { "6:0", "6:1", "c:0" };
                 cdesc = new string[] {  LocalizationHandler.GetPhrase("carrowkeysdesc"),
                                     LocalizationHandler.GetPhrase("cnumpaddesc"),
                                     LocalizationHandler.GetPhrase("ccanceldesc") };
@@ -92,7 +92,7 @@ namespace Pizzarian.disp
             else
             {
                 ctext = new string[] { LocalizationHandler.GetPhrase("arrowkeys"), LocalizationHandler.GetPhrase("numpad"), LocalizationHandler.GetPhrase("setgpbuttons"), LocalizationHandler.GetPhrase("setgpdefaults"), LocalizationHandler.GetPhrase("cancel") };
-                cprov = new string[] { "6:0", "6:1", "6:2", "6:3", "c:0" };
+                cactions = new string[] { "6:0", "6:1", "6:2", "6:3", "c:0" };
                 cdesc = new string[] {  LocalizationHandler.GetPhrase("carrowkeysdesc"),
                                     LocalizationHandler.GetPhrase("cnumpaddesc"),
                                     LocalizationHandler.GetPhrase("gpbuttonsdesc"),
@@ -100,7 +100,7 @@ namespace Pizzarian.disp
                                     LocalizationHandler.GetPhrase("ccanceldesc") };
             }
 
-            Menu menu = new Menu(ctext, cprov, cdesc, new Rectangle(186, 140, 208, 96), Menu.Layout.Vertical,
+            Menu menu = new Menu(ctext, cactions, cdesc, new Rectangle(186, 140, 208, 96), Menu.Layout.Vertical,
                 new Point(232, 2), new Point(160, 88));
             menu.SetInitiator(this);
             menu.IsSkippable = true;
@@ -112,25 +112,25 @@ namespace Pizzarian.disp
             switch (c)
             {
                 case 0:
-                    InputHandler.SetKey(9, Keys.Up);
-                    InputHandler.SetKey(11, Keys.Left);
-                    InputHandler.SetKey(10, Keys.Down);
-                    InputHandler.SetKey(12, Keys.Right);
-                    InputHandler.SetKey(5, Keys.LeftShift);
-                    InputHandler.SetKey(6, Keys.RightShift);
-                    InputHandler.SetKey(2, Keys.Z);
-                    InputHandler.SetKey(3, Keys.X);
+                    InputHandler.SetKey(InputHandler.F_UP, Keys.Up);
+                    InputHandler.SetKey(InputHandler.F_LEFT, Keys.Left);
+                    InputHandler.SetKey(InputHandler.F_DOWN, Keys.Down);
+                    InputHandler.SetKey(InputHandler.F_RIGHT, Keys.Right);
+                    InputHandler.SetKey(InputHandler.F_L, Keys.LeftShift);
+                    InputHandler.SetKey(InputHandler.F_R, Keys.RightShift);
+                    InputHandler.SetKey(InputHandler.F_JUMP, Keys.Z);
+                    InputHandler.SetKey(InputHandler.F_ACT, Keys.X);
                     TheGame.USENUMPAD = false;
                     break;
                 case 1:
-                    InputHandler.SetKey(9, Keys.NumPad8);
-                    InputHandler.SetKey(11, Keys.NumPad4);
-                    InputHandler.SetKey(10, Keys.NumPad5);
-                    InputHandler.SetKey(12, Keys.NumPad6);
-                    InputHandler.SetKey(5, Keys.A);
-                    InputHandler.SetKey(6, Keys.F);
-                    InputHandler.SetKey(2, Keys.S);
-                    InputHandler.SetKey(3, Keys.D);
+                    InputHandler.SetKey(InputHandler.F_UP, Keys.NumPad8);
+                    InputHandler.SetKey(InputHandler.F_LEFT, Keys.NumPad4);
+                    InputHandler.SetKey(InputHandler.F_DOWN, Keys.NumPad5);
+                    InputHandler.SetKey(InputHandler.F_RIGHT, Keys.NumPad6);
+                    InputHandler.SetKey(InputHandler.F_L, Keys.A);
+                    InputHandler.SetKey(InputHandler.F_R, Keys.F);
+                    InputHandler.SetKey(InputHandler.F_JUMP, Keys.S);
+                    InputHandler.SetKey(InputHandler.F_ACT, Keys.D);
                     TheGame.USENUMPAD = true;
                     break;
                 case 2:
