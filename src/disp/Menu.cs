@@ -319,8 +319,8 @@ namespace Pizzarian.disp
             for (Int32 i = 0; i < items.Length; i++)
             {
                 Vector2 size = new Vector2(f.MeasureString(ilist[i]).X, f.LineSpacing + 1);
-                itemsize.X = (Int32)MathHelper.Max((Single)itemsize.X, size.X);
-                itemsize.Y = (Int32)MathHelper.Max((Single)itemsize.Y, size.Y);
+                itemsize.X = (Int32)MathHelper.Max(itemsize.X, size.X);
+                itemsize.Y = (Int32)MathHelper.Max(itemsize.Y, size.Y);
             }
             if (layout == Layout.Grid)
             {
@@ -408,8 +408,8 @@ namespace Pizzarian.disp
             for (Int32 i = 0; i < items.Length; i++)
             {
                 Vector2 size = (items[i].Type == MenuItem.MenuItemType.Text) ? new Vector2(f.MeasureString(items[i].Text).X, f.LineSpacing + 1) : new Vector2(items[i].Image.Bounds.Width, items[i].Image.Bounds.Height);
-                itemsize.X = (Int32)MathHelper.Max((Single)itemsize.X, size.X);
-                itemsize.Y = (Int32)MathHelper.Max((Single)itemsize.Y, size.Y);
+                itemsize.X = (Int32)MathHelper.Max(itemsize.X, size.X);
+                itemsize.Y = (Int32)MathHelper.Max(itemsize.Y, size.Y);
             }
             if (layout == Layout.Grid)
             {
@@ -757,10 +757,10 @@ namespace Pizzarian.disp
             {
                 desccontainer.Close();
             }
-            SpriteFont font = DialogHandler.Font;
+            SpriteFont f = DialogHandler.Font;
             if (layout == Layout.Vertical && items[selected].Type != MenuItem.MenuItemType.Point)
             {
-                Int32 bottom = InnerBounds.Top + items[selected].Position.Y + ((items[selected].Type == MenuItem.MenuItemType.Text) ? font.LineSpacing + 1 : items[selected].Image.Bounds.Height + 6) + menupadding.Y;
+                Int32 bottom = InnerBounds.Top + items[selected].Position.Y + ((items[selected].Type == MenuItem.MenuItemType.Text) ? f.LineSpacing + 1 : items[selected].Image.Bounds.Height + 6) + menupadding.Y;
                 Int32 top = InnerBounds.Top + items[selected].Position.Y;
                 if (bottom - itemoffset.Y > InnerBounds.Bottom || top - itemoffset.Y < InnerBounds.Top || (items.Length > 1 && minitem == 0 && maxitem == 0))
                 {
@@ -770,36 +770,36 @@ namespace Pizzarian.disp
                     maxitem = items.Length;
                     for (int k = 0; k < items.Length && ((rdiff < 0) ? k < start : bottom - itemoffset.Y > InnerBounds.Bottom); k++)
                     {
-                        Int32 test = 0;
+                        Int32 extent = 0;
                         switch (items[k].Type)
                         {
                             case MenuItem.MenuItemType.Text:
-                                test = font.LineSpacing + 1;
+                                extent = f.LineSpacing + 1;
                                 break;
                             case MenuItem.MenuItemType.Image:
-                                test = items[k].Image.Bounds.Height;
+                                extent = items[k].Image.Bounds.Height;
                                 break;
                             default:
                                 break;
                         }
-                        itemoffset.Y += (test + menupadding.Y * 2);
+                        itemoffset.Y += (extent + menupadding.Y * 2);
                         minitem = k + 1;
                     }
-                    Int32 temp = InnerBounds.Top - itemoffset.Y;
+                    Int32 edge = InnerBounds.Top - itemoffset.Y;
                     for (int j = minitem; j < items.Length; j++)
                     {
                         switch (items[j].Type)
                         {
                             case MenuItem.MenuItemType.Text:
-                                temp = InnerBounds.Top + items[j].Position.Y + (font.LineSpacing + 1) + menupadding.Y * 2 - menupadding.Y;
+                                edge = InnerBounds.Top + items[j].Position.Y + (f.LineSpacing + 1) + menupadding.Y * 2 - menupadding.Y;
                                 break;
                             case MenuItem.MenuItemType.Image:
-                                temp = InnerBounds.Top + items[j].Position.Y + items[j].Image.Bounds.Height + 6 + menupadding.Y * 2 - menupadding.Y;
+                                edge = InnerBounds.Top + items[j].Position.Y + items[j].Image.Bounds.Height + 6 + menupadding.Y * 2 - menupadding.Y;
                                 break;
                             default:
                                 break;
                         }
-                        if (temp - itemoffset.Y > InnerBounds.Bottom)
+                        if (edge - itemoffset.Y > InnerBounds.Bottom)
                         {
                             maxitem = j - 1;
                             break;
@@ -809,7 +809,7 @@ namespace Pizzarian.disp
             }
             else if (layout == Layout.Horizontal && items[selected].Type != MenuItem.MenuItemType.Point)
             {
-                Int32 right = InnerBounds.Left + items[selected].Position.X + ((items[selected].Type == MenuItem.MenuItemType.Text) ? (Int32)font.MeasureString(items[selected].Text).X : items[selected].Image.Bounds.Width) + menupadding.X * 2;
+                Int32 right = InnerBounds.Left + items[selected].Position.X + ((items[selected].Type == MenuItem.MenuItemType.Text) ? (Int32)f.MeasureString(items[selected].Text).X : items[selected].Image.Bounds.Width) + menupadding.X * 2;
                 Int32 left = InnerBounds.Left + items[selected].Position.X;
                 if (right - itemoffset.X > InnerBounds.Right || left - itemoffset.X < InnerBounds.Left || (minitem == 0 && maxitem == 0))
                 {
@@ -819,36 +819,36 @@ namespace Pizzarian.disp
                     maxitem = items.Length;
                     for (int k = 0; k < items.Length && ((rdiff < 0) ? k < start : right - itemoffset.X > InnerBounds.Right); k++)
                     {
-                        Int32 test = 0;
+                        Int32 extent = 0;
                         switch (items[k].Type)
                         {
                             case MenuItem.MenuItemType.Text:
-                                test = itemsize.X + cursorsource.Width + menupadding.X;
+                                extent = itemsize.X + cursorsource.Width + menupadding.X;
                                 break;
                             case MenuItem.MenuItemType.Image:
-                                test = items[k].Image.Bounds.Width + 10;
+                                extent = items[k].Image.Bounds.Width + 10;
                                 break;
                             default:
                                 break;
                         }
-                        itemoffset.X += (test + menupadding.X * 2);
+                        itemoffset.X += (extent + menupadding.X * 2);
                         minitem = k + 1;
                     }
-                    Int32 temp = InnerBounds.Left - itemoffset.X;
+                    Int32 edge = InnerBounds.Left - itemoffset.X;
                     for (int j = minitem; j < items.Length; j++)
                     {
                         switch (items[j].Type)
                         {
                             case MenuItem.MenuItemType.Text:
-                                temp = InnerBounds.Left + items[j].Position.X + itemsize.X + menupadding.X * 2 - menupadding.X;
+                                edge = InnerBounds.Left + items[j].Position.X + itemsize.X + menupadding.X * 2 - menupadding.X;
                                 break;
                             case MenuItem.MenuItemType.Image:
-                                temp = InnerBounds.Left + items[j].Position.X + items[j].Image.Bounds.Width + menupadding.X * 2 - menupadding.X;
+                                edge = InnerBounds.Left + items[j].Position.X + items[j].Image.Bounds.Width + menupadding.X * 2 - menupadding.X;
                                 break;
                             default:
                                 break;
                         }
-                        if (temp - itemoffset.X > InnerBounds.Right)
+                        if (edge - itemoffset.X > InnerBounds.Right)
                         {
                             maxitem = j - 1;
                             break;
@@ -858,7 +858,7 @@ namespace Pizzarian.disp
             }
             else if (layout == Layout.Grid && items[selected].Type != MenuItem.MenuItemType.Point)
             {
-                Int32 bottom = InnerBounds.Top + items[selected].Position.Y + ((items[selected].Type == MenuItem.MenuItemType.Text) ? font.LineSpacing + 1 : items[selected].Image.Bounds.Height + 6) + menupadding.Y * 2;
+                Int32 bottom = InnerBounds.Top + items[selected].Position.Y + ((items[selected].Type == MenuItem.MenuItemType.Text) ? f.LineSpacing + 1 : items[selected].Image.Bounds.Height + 6) + menupadding.Y * 2;
                 Int32 top = InnerBounds.Top + items[selected].Position.Y;
                 if (bottom - itemoffset.Y > InnerBounds.Bottom || top - itemoffset.Y < InnerBounds.Top || (minitem == 0 && maxitem == 0))
                 {
@@ -868,36 +868,36 @@ namespace Pizzarian.disp
                     maxitem = items.Length;
                     for (int k = 0; k < items.Length && ((rdiff < 0) ? k < start : bottom - itemoffset.Y > InnerBounds.Bottom); k += gridsize.X)
                     {
-                        Int32 test = 0;
+                        Int32 extent = 0;
                         switch (items[k].Type)
                         {
                             case MenuItem.MenuItemType.Text:
-                                test = font.LineSpacing + 1;
+                                extent = f.LineSpacing + 1;
                                 break;
                             case MenuItem.MenuItemType.Image:
-                                test = items[k].Image.Bounds.Height;
+                                extent = items[k].Image.Bounds.Height;
                                 break;
                             default:
                                 break;
                         }
-                        itemoffset.Y += (test + menupadding.Y * 2);
+                        itemoffset.Y += (extent + menupadding.Y * 2);
                         minitem = k + 1;
                     }
-                    Int32 temp = InnerBounds.Top - itemoffset.Y;
+                    Int32 edge = InnerBounds.Top - itemoffset.Y;
                     for (int j = minitem; j < items.Length; j += gridsize.X)
                     {
                         switch (items[j].Type)
                         {
                             case MenuItem.MenuItemType.Text:
-                                temp = InnerBounds.Top + items[j].Position.Y + (font.LineSpacing + 1) + menupadding.Y * 2 - menupadding.Y;
+                                edge = InnerBounds.Top + items[j].Position.Y + (f.LineSpacing + 1) + menupadding.Y * 2 - menupadding.Y;
                                 break;
                             case MenuItem.MenuItemType.Image:
-                                temp = InnerBounds.Top + items[j].Position.Y + items[j].Image.Bounds.Height + 6 + menupadding.Y * 2 - menupadding.Y;
+                                edge = InnerBounds.Top + items[j].Position.Y + items[j].Image.Bounds.Height + 6 + menupadding.Y * 2 - menupadding.Y;
                                 break;
                             default:
                                 break;
                         }
-                        if (temp - itemoffset.Y > InnerBounds.Bottom)
+                        if (edge - itemoffset.Y > InnerBounds.Bottom)
                         {
                             maxitem = j - 1;
                             break;

@@ -300,12 +300,12 @@ namespace Pizzarian.disp
             {
                 //Each action is composed of a command to be executed and then the associated data
                 //formatted down the chain as [COMMAND] : [INT|STRING](^)
-                string[] z = a.Split(new char[] { ':' }, 2);
+                string[] parts = a.Split(new char[] { ':' }, 2);
 
-                //Decompile hierarchical data
-                string[] cdata = z[DATA].Split('`');
+                //Split hierarchical data
+                string[] cdata = parts[DATA].Split('`');
 
-                switch (z[COMMAND])
+                switch (parts[COMMAND])
                 {
                     case STARTTUTORIAL:
                         TheGame.ShowTutorialSuggestion = false;
@@ -366,15 +366,15 @@ namespace Pizzarian.disp
 
                     case OPENDIALOG:
 
-                        if (z[DATA].Contains("^"))
+                        if (parts[DATA].Contains("^"))
                         {
                             TheGame.ShowTutorialSuggestion = false;
-                            string[] contents = z[DATA].Split('^');
+                            string[] contents = parts[DATA].Split('^');
                             DialogHandler.OpenDialog(new DialogBox(contents, new Point(TheGame.SCREENWIDTH / 4 - 10, 32), new Point(TheGame.SCREENWIDTH / 2 + 20, TheGame.SCREENHEIGHT / 4)));
                         }
                         else
                         {
-                            DialogHandler.OpenDialog(z[DATA], Point.Zero, new Point(TheGame.SCREENWIDTH, TheGame.SCREENHEIGHT / 3), true);
+                            DialogHandler.OpenDialog(parts[DATA], Point.Zero, new Point(TheGame.SCREENWIDTH, TheGame.SCREENHEIGHT / 3), true);
                         }
 
                         break;
@@ -388,7 +388,7 @@ namespace Pizzarian.disp
                     //Removes the given overlay from tracking and makes it so that it no longer updates.
                     case REMOVEOVERLAY:
 
-                        Overlay.RemoveOverlay(Convert.ToInt32(z[DATA]));
+                        Overlay.RemoveOverlay(Convert.ToInt32(parts[DATA]));
 
                         break;
 
@@ -398,13 +398,13 @@ namespace Pizzarian.disp
 
                     case MONEYCHANGE:
 
-                        DataStore.ChangePlayerCurrency(Convert.ToInt32(z[DATA]));
+                        DataStore.ChangePlayerCurrency(Convert.ToInt32(parts[DATA]));
 
                         break;
 
                     case VEHICLETOGGLE:
 
-                        Vehicle vehicle = DataStore.GetVehicleByID(Convert.ToInt32(z[DATA]));
+                        Vehicle vehicle = DataStore.GetVehicleByID(Convert.ToInt32(parts[DATA]));
                         if (vehicle.Owned)
                             vehicle.Sell();
                         else
@@ -414,7 +414,7 @@ namespace Pizzarian.disp
 
                     case OPTIONTOGGLE:
 
-                        Option option = DataStore.GetOptionByID(Convert.ToInt32(z[DATA]));
+                        Option option = DataStore.GetOptionByID(Convert.ToInt32(parts[DATA]));
                         if (option.Owned)
                             option.Sell();
                         else
@@ -470,7 +470,7 @@ namespace Pizzarian.disp
                         break;
 
                     case CHANGEDIFFICULTY:
-                        switch (z[DATA])
+                        switch (parts[DATA])
                         {
                             case "0":
                                 TheGame.Mode = TheGame.GameMode.MindlessFun;
@@ -486,7 +486,7 @@ namespace Pizzarian.disp
 
                     case CHANGECOLOR:
 
-                        TheGame.RequestColorChange(Convert.ToInt32(z[DATA]));
+                        TheGame.RequestColorChange(Convert.ToInt32(parts[DATA]));
 
                         break;
 
@@ -516,7 +516,7 @@ namespace Pizzarian.disp
 
                     case LOADLEVEL:
 
-                        TheGame.RequestLevelLoad(z[DATA]);
+                        TheGame.RequestLevelLoad(parts[DATA]);
 
                         break;
 
@@ -553,12 +553,12 @@ namespace Pizzarian.disp
                         if (parent is ShopMenu)
                         {
                             ShopMenu s = (ShopMenu)parent;
-                            s.OpenTypeSelectMenu(Convert.ToInt32(z[DATA]));
+                            s.OpenTypeSelectMenu(Convert.ToInt32(parts[DATA]));
                         }
                         else if (parent.Initiator is ShopMenu)
                         {
                             ShopMenu s = (ShopMenu)parent.Initiator;
-                            switch (z[DATA])
+                            switch (parts[DATA])
                             {
                                 case "0":
                                     s.OpenBuyVehicleMenu();
@@ -605,7 +605,7 @@ namespace Pizzarian.disp
                         else if (parent is FileMenu)
                         {
                             FileMenu f = (FileMenu)parent;
-                            f.SaveState(Convert.ToInt32(z[DATA]));
+                            f.SaveState(Convert.ToInt32(parts[DATA]));
                         }
                         break;
 
@@ -618,7 +618,7 @@ namespace Pizzarian.disp
                         else if (parent.Initiator is ShopMenu)
                         {
                             ShopMenu s = (ShopMenu)parent.Initiator;
-                            switch (z[DATA])
+                            switch (parts[DATA])
                             {
                                 case "0":
                                     s.OpenSellVehicleMenu();
@@ -662,7 +662,7 @@ namespace Pizzarian.disp
                         else if (!(parent.Initiator is HomeMenu) && parent is FileMenu)
                         {
                             FileMenu f = (FileMenu)parent; 
-                            f.LoadState(Convert.ToInt32(z[DATA]));
+                            f.LoadState(Convert.ToInt32(parts[DATA]));
                         }
                         
                         break;
@@ -705,13 +705,12 @@ namespace Pizzarian.disp
                              *+potential vehicles to sell/buy)
                              */
                             ShopMenu s = (ShopMenu) parent.Initiator;
-                            s.OpenConfirmation(Convert.ToInt32(z[DATA]));
+                            s.OpenConfirmation(Convert.ToInt32(parts[DATA]));
                         }
                         else if (parent.Initiator is PizzariaMenu)
                         {
-                            Menu m = parent;
                             PizzariaMenu pza = (PizzariaMenu)parent.Initiator;
-                            pza.OpenItemSelect(m.SelectedIndex);
+                            pza.OpenItemSelect(parent.SelectedIndex);
                         }
 
                         break;
@@ -720,7 +719,7 @@ namespace Pizzarian.disp
                         if (parent.Initiator is ShopMenu)
                         {
                             ShopMenu s = (ShopMenu)parent.Initiator;
-                            s.AddVehicleToList(Convert.ToInt32(z[DATA]));
+                            s.AddVehicleToList(Convert.ToInt32(parts[DATA]));
                         }
                         else if (parent.Initiator is PizzariaMenu)
                         {
@@ -756,7 +755,7 @@ namespace Pizzarian.disp
                         else if (parent.Initiator is OptionsMenu)
                         {
                             OptionsMenu o = (OptionsMenu)parent.Initiator;
-                            o.SetControls(Convert.ToInt32(z[DATA]));
+                            o.SetControls(Convert.ToInt32(parts[DATA]));
                         }
                         break;
 
@@ -814,16 +813,16 @@ namespace Pizzarian.disp
                         else if (parent.Initiator is PizzariaMenu)
                         {
                             PizzariaMenu pza = (PizzariaMenu)parent.Initiator;
-                            pza.PurchaseUpgrade(Convert.ToInt32(z[DATA]));
+                            pza.PurchaseUpgrade(Convert.ToInt32(parts[DATA]));
                         }
                         else if (parent.Initiator is OptionsMenu)
                         {
-                            TheGame.RequestResolutionChange(Convert.ToInt32(z[DATA]));
+                            TheGame.RequestResolutionChange(Convert.ToInt32(parts[DATA]));
                         }
                         else if (parent.Initiator is Level)
                         {
                             Level l = (Level)parent.Initiator;
-                            l.ProcessLevelUpMenu(Convert.ToInt32(z[DATA]));
+                            l.ProcessLevelUpMenu(Convert.ToInt32(parts[DATA]));
                         }
 
                         break;
