@@ -133,7 +133,7 @@ namespace Pizzarian.disp
 		public void AddLine(string t)
 		{
 			string text = FitText(t);
-			foreach (string s in text.Split((char)10))
+			foreach (string s in text.Split('\n'))
 				CurrentPage.AppendLine(s);
 			while (CurrentPage.TextSize.Y > InnerSize.Y)
 				CurrentPage.RemoveLine();

@@ -90,18 +90,18 @@ namespace Pizzarian.disp
 		{
 			deliveryvehicle = vid;
 			
-			int moons = 4;
+			int mooncount = 4;
 			int pop = DataStore.GetPopularity();
 			int totaldeliveries = 0;
 			
-			int[] dist = new int[moons];
-			int[] deliveries = new int[moons];
+			int[] dist = new int[mooncount];
+			int[] deliveries = new int[mooncount];
 			
-			for(int i = 0; i < moons; i++)
+			for(int i = 0; i < mooncount; i++)
 			{
 				float logscale = (float)Math.Max(Math.Log10(pop/250.0f), 0.5);
 				
-				dist[i] = Physics.CalculateDistance(moons, i);
+				dist[i] = Physics.CalculateDistance(mooncount, i);
 								
 				//popularity score must be at least a third of the distance
 				if(pop < dist[i] / 3)
@@ -117,7 +117,7 @@ namespace Pizzarian.disp
 			{
 				int closest = 0;
 				
-				for(int i = 1; i < moons; i++)
+				for(int i = 1; i < mooncount; i++)
 					closest = dist[i] < dist[closest] ? i : closest;
 				
 				deliveries[closest] = 5;
@@ -140,7 +140,7 @@ namespace Pizzarian.disp
 				new Point(8,44), new Point(172, 80));
 			menu.ShowBackground = false;
 			menu.IsSkippable = true;
-			for(int i = 0; i < 4; i++)
+			for(int i = 0; i < mooncount; i++)
 				if(deliveries[i] == 0)
 					menu.DisableItem(i);
 			menu.SetInitiator(this);
@@ -339,12 +339,12 @@ namespace Pizzarian.disp
 					DataStore.AddItemToInventory(bayitems[baymenu.SelectedIndex].Name, bayitems[baymenu.SelectedIndex].Count);
 				
 				//and put the new stuff in
-				Item newpineapple = pizza.Copy();
-				newpineapple.Count = count;
-				bayitems[baymenu.SelectedIndex] = newpineapple;
-				DataStore.RemoveItemFromInventory(newpineapple.Name, count);
+				Item newitem = pizza.Copy();
+				newitem.Count = count;
+				bayitems[baymenu.SelectedIndex] = newitem;
+				DataStore.RemoveItemFromInventory(newitem.Name, count);
 				
-				if(newpineapple.Name == "Sparklers")
+				if(newitem.Name == "Sparklers")
 					DialogHandler.TutorialTrigger("t22");
 			}
 			else

@@ -423,7 +423,7 @@ namespace Pizzarian.disp {
                     }
                     if (applies) {
                         Image i = new Image(Loader.LoadTexture("Icons"), 0,0);
-                        i.SetSource((x.OptionID % 10)*32, (int)System.Math.Floor((float)(x.OptionID / 10)) * 32+64, 32, 32);
+                        i.SetSource((x.OptionID % 10)*32, (x.OptionID / 10) * 32+64, 32, 32);
                         icons.Add(i);
                         actions.Add("8:" + t + "`" + x.OptionID + "`" + vid+"|c:0");
                         descriptions.Add(x.Name + '\n' + '\n' + x.GetSpecComparison(o));
@@ -524,8 +524,7 @@ namespace Pizzarian.disp {
                                 }
                                 optionlist.Remove(removedo);
                             }
-                            int selected = this.openmenu.SelectedIndex;
-                            this.openmenu.RemoveItem(selected);
+                            this.openmenu.RemoveItem(this.openmenu.SelectedIndex);
                             foreach (Option o in optionlist) {
                                 if (o.ApplicableToVehicle(this.selectedvehicle)) {
                                     if (o.MSRP > DataStore.GetPlayerCurrency()) { openmenu.DisableItem(count + ((selectedvehicle == 0 && !DataStore.GetOptionByID(9).Owned && o.Name != "Sweet Pipes") ? 1 : 0)); }

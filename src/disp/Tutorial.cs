@@ -191,10 +191,10 @@ namespace Pizzarian.disp
                 }
                 if (phrase != "")
                 {
-                    int right = (int)util.DialogHandler.Font.MeasureString(phrase).X + 24;
+                    int width = (int)util.DialogHandler.Font.MeasureString(phrase).X + 24;
                     wrong = new TutorialNote("wrong", 
                         phrase, "wrong", true, util.Randomize.GetInt(8, TheGame.SCREENWIDTH - 200),
-                        util.Randomize.GetInt(8, TheGame.SCREENHEIGHT - 88), right < 200 ? right : 200);
+                        util.Randomize.GetInt(8, TheGame.SCREENHEIGHT - 88), width < 200 ? width : 200);
                     LoadNote(wrong);
                 }
             }

@@ -71,8 +71,7 @@ namespace Pizzarian.disp
         {
             base.draw(viewport, batch);
 
-            Rectangle innerBounds = InnerBounds;
-            Point point = new Point(innerBounds.Right, InnerBounds.Top);
+            Point point = new Point(InnerBounds.Right, InnerBounds.Top);
 
             for (int i = minitem; i <= maxitem && i < items.Length; i++)
             {

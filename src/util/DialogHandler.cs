@@ -473,7 +473,6 @@ namespace Pizzarian.util
 
     public static int OpenSaveMenu()
     {
-      bool stream = SteamHandler.CanWeSteam;
       FileMenu fm = new FileMenu(FileMenu.FileMenuType.Save);
       fm.IsSkippable = true;
 
