@@ -310,7 +310,7 @@ namespace Pizzarian.disp
             }
             else
             {
-                if (invulnerable == VAL_DIRECTION)
+                if (invulnerable == 31)
                 {
                     parent.CurrentMission.EXPGained += 16;
                     face = Face.Blink;
@@ -355,7 +355,7 @@ namespace Pizzarian.disp
             }
             else
             {
-                if (invulnerable == VAL_DIRECTION)
+                if (invulnerable == 31)
                 {
                     parent.CurrentMission.EXPGained += 64;
                     face = Face.Blink;
@@ -508,7 +508,7 @@ namespace Pizzarian.disp
                 }
                 else
                 {
-                    if (invulnerable == VAL_DIRECTION)
+                    if (invulnerable == 31)
                     {
                         parent.CurrentMission.EXPGained += 24;
                         face = Face.Blink;
@@ -603,7 +603,7 @@ namespace Pizzarian.disp
             }
             else
             {
-                if (invulnerable == VAL_DIRECTION)
+                if (invulnerable == 31)
                 {
                     parent.CurrentMission.EXPGained += 8;
                     Overlay.AddEffect(DataStore.GetPixelwork(20), this.Worldprint.Center);

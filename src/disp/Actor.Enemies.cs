@@ -22,7 +22,7 @@ namespace Pizzarian.disp
 			// this effectively sets the Police to remain at whatever speed they
 			// need to get to the target
 			// keeps them more or less on top of each other but never past
-			if(values[VAL_FINALDELIVERY] == 0 && parent.CurrentMission.DistanceToDestination > MAXVALUES)
+			if(values[VAL_FINALDELIVERY] == 0 && parent.CurrentMission.DistanceToDestination > 128)
 			{
 				// big check to determine if actor is really close to your rear
 				if(parent.Player.Worldprint.Left > Worldprint.Center.X
@@ -55,7 +55,7 @@ namespace Pizzarian.disp
 						RemoveEffect(values[VAL_WEAPONEFFECT]);
 						RemoveEffect(values[VAL_WEAPONEFFECT2]);
 					}
-					else if(values[VAL_SPARKLERINUSE] % VAL_LANECHANGE == 0)
+					else if(values[VAL_SPARKLERINUSE] % 32 == 0)
 					{
 						MediaHandler.SoundPlay("Charging");
 					}
@@ -85,7 +85,7 @@ namespace Pizzarian.disp
 							values[VAL_SPARKLERINUSE] = 64;
 						}
 					}
-					else if(Worldprint.Right > parent.Player.Worldprint.Left - 8 && values[VAL_SLOWDOWN] < MAXVALUES)
+					else if(Worldprint.Right > parent.Player.Worldprint.Left - 8 && values[VAL_SLOWDOWN] < 128)
 					{
 						if(Worldprint.Right - parent.Player.Worldprint.Left > 32)
 						{
@@ -154,7 +154,7 @@ namespace Pizzarian.disp
 			reqgrav = values[VAL_SPEED] / vehicle.Acceleration;
 			Force((ograv - reqgrav)*values[VAL_DIRECTION],
 				values[VAL_FINALDELIVERY] == 1? reqgrav * values[VAL_LANECHANGE] : values[VAL_LANECHANGE]);
-			shieldtime = VAL_LANECHANGE;
+			shieldtime = 32;
 		}
 
 		private void AvoidObstacles()
@@ -676,7 +676,7 @@ namespace Pizzarian.disp
 				if(cou == 0 || tick > 1280*(values[VAL_WEAPONPOWER] + 1))
 				{
 					values[VAL_ENEMYHP] = 0;
-					values[VAL_SLOWDOWN] = MAXVALUES;
+					values[VAL_SLOWDOWN] = 128;
 				}
 			}
 			else if(tick >= 2)

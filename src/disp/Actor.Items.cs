@@ -39,7 +39,7 @@ namespace Pizzarian.disp {
                 this.face = Face.Blink;
             }
 
-            if (tick > VAL_PIZZACOOLNESS2 && tick % VAL_PIZZACOOLNESS2 == 0) {
+            if (tick > 16 && tick % 16 == 0) {
                 bool R = (parent.Player.Worldprint.X >= this.Worldprint.X && parent.Player.Worldprint.X != this.Worldprint.X);
                 bool D = (parent.Player.Worldprint.Y <= this.Worldprint.Y && parent.Player.Worldprint.Y != this.Worldprint.Y);
                 bool U = (parent.Player.Worldprint.X == this.Worldprint.X);
@@ -112,12 +112,12 @@ namespace Pizzarian.disp {
         }
         private void Cloudspawner() {
             if (this.values[VAL_SLOWDOWN] == 0) {
-                if (tick % (this.values[VAL_DIRECTION] == 0 ? 96 : VAL_PIZZACOOLNESS2) == 0) {
+                if (tick % (this.values[VAL_DIRECTION] == 0 ? 96 : 16) == 0) {
                     if (Randomize.GetInt(0, this.values[VAL_DIRECTION] == 0 ? 3 : 1) == 0) {
                         this.values[VAL_LANECHANGE] = Randomize.GetInt(0, 1);
                         this.values[VAL_SPEED] = this.values[VAL_LANECHANGE] == 0 ? Randomize.GetInt(48, 96) : Randomize.GetInt(128, 256);
                         this.values[VAL_SLOWDOWN] = Randomize.GetInt(4, 12);
-                        this.values[VAL_WEAPONPOWER] = this.values[VAL_LANECHANGE] == 0 ? this.values[VAL_SPEED] > VAL_FINALDELIVERY ? Randomize.GetInt(4, 6) : Randomize.GetInt(2, 4) : this.values[VAL_SPEED] > 192 ? Randomize.GetInt(6, 8) : Randomize.GetInt(4, 6);
+                        this.values[VAL_WEAPONPOWER] = this.values[VAL_LANECHANGE] == 0 ? this.values[VAL_SPEED] > 80 ? Randomize.GetInt(4, 6) : Randomize.GetInt(2, 4) : this.values[VAL_SPEED] > 192 ? Randomize.GetInt(6, 8) : Randomize.GetInt(4, 6);
                         this.values[VAL_TARGETPOS] = Randomize.GetInt(8 * (4 * this.values[VAL_DIRECTION]), TheGame.SCREENHEIGHT - 8 * (4 * this.values[VAL_DIRECTION]));
 
                         this.values[VAL_BOMBINUSE] = Math.Max((this.values[VAL_WEAPONPOWER] / 2) - 1, 1);

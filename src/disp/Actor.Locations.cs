@@ -115,7 +115,7 @@ namespace Pizzarian.disp
 						if (values[1] == 0)
 							values[0] = 1;
 						// force blinking
-						else if (values[1] % VAL_TARGETPOS == 0)
+						else if (values[1] % 36 == 0)
 						{
 							face = Face.Blink;
 						}

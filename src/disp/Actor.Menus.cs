@@ -36,11 +36,11 @@ namespace Pizzarian.disp
                 Actor ts = new Actor(-1, "TitleShip", new Point(320, 112), false);
                 ts.Load();
                 parent.AddActor(ts);
-                Actor tn = new Actor(-1, "TitleName", new Point(-176, VAL_LANECHANGE), false);
+                Actor tn = new Actor(-1, "TitleName", new Point(-176, 32), false);
                 tn.Load();
                 parent.AddActor(tn);
 
-                values[VAL_FINALDELIVERY] = WaitHandler.AddWaiter(MAXVALUES);
+                values[VAL_FINALDELIVERY] = WaitHandler.AddWaiter(128);
                 values[0] = 99;
             }
             else if (values[0] == 98)
@@ -92,7 +92,7 @@ namespace Pizzarian.disp
             else if (values[0] == 5)
             {
                 TheGame.Mode = (values[1] == 0 ? TheGame.GameMode.MindlessFun : values[1] == 1 ? TheGame.GameMode.Fun : TheGame.GameMode.ChallengingFun);
-                if (TheGame.Mode == TheGame.GameMode.MindlessFun) { DataStore.ChangePlayerCurrency(VAL_BOMBINUSE); }
+                if (TheGame.Mode == TheGame.GameMode.MindlessFun) { DataStore.ChangePlayerCurrency(100); }
                 if (values[2] == 0) { DialogHandler.TutorialStart(); }
                 DialogHandler.CloseAll();
                 TheGame.RequestLevelLoad("Map");
@@ -176,7 +176,7 @@ namespace Pizzarian.disp
             else if (values[0] == 5)
             {
                 TheGame.Mode = (values[1] == 0 ? TheGame.GameMode.MindlessFun : values[1] == 1 ? TheGame.GameMode.Fun : TheGame.GameMode.ChallengingFun);
-                if (TheGame.Mode == TheGame.GameMode.MindlessFun) { DataStore.ChangePlayerCurrency(VAL_BOMBINUSE); }
+                if (TheGame.Mode == TheGame.GameMode.MindlessFun) { DataStore.ChangePlayerCurrency(100); }
                 if (values[2] == 0) { DialogHandler.TutorialStart(); }
                 DialogHandler.CloseAll();
                 TheGame.RequestLevelLoad("Map");
@@ -291,8 +291,8 @@ namespace Pizzarian.disp
                         values[0] = 2;
                         values[1] = 0; values[2] = 1;
                         int pizzacoolness1 = VAL_PIZZACOOLNESS1;
-                        int i = Randomize.GetInt(0, pizzacoolness1 - 1);
-                        i = (i == values[3] ? (i + 1) % pizzacoolness1 : i);
+                        int i = Randomize.GetInt(0, 15 - 1);
+                        i = (i == values[3] ? (i + 1) % 15 : i);
                         values[3] = i;
                         switch (i)
                         {
@@ -344,7 +344,7 @@ namespace Pizzarian.disp
                     if (values[1] == 0) { values[0] = 1; }
                     else
                     {
-                        if (values[1] % VAL_TARGETPOS == 0) { face = Face.Blink; }
+                        if (values[1] % 36 == 0) { face = Face.Blink; }
                         else { face = Face.Base; }
                     }
                 }

@@ -25,11 +25,11 @@ namespace Pizzarian.disp
 			
 			int coolness = DataStore.GetPlayer().GetValue(VAL_PIZZACOOLNESS2) + DataStore.GetPlayer().Vehicle.Coolness + parent.CurrentMission.AcquiredCoolness + values[VAL_PIZZACOOLNESS1] + interactor.GetValue(VAL_PIZZACOOLNESS1) + interactor.GetValue(VAL_PIZZACOOLNESS2);
 			
-			int tempAdjust = 5 - DataStore.GetMissionTime() / (VAL_SHIELDEFFECT + coolness / 2) + (int)((float)coolness / 8 / Math.Log10(coolness / VAL_BASEBAYITEMOVERLAY + 6));
+			int tempAdjust = 5 - DataStore.GetMissionTime() / (60 + coolness / 2) + (int)((float)coolness / 8 / Math.Log10(coolness / 50 + 6));
 			tempAdjust = tempAdjust < 0 ? DataStore.GetMissionTime() < 300 + coolness / 2 ? 0 : -1 : tempAdjust;
 			
 			int pay = (int)((basePie.MSRP + tempAdjust + DataStore.GetPizzaPriceAdjust()) * (DataStore.HaveUpgrade(2) ? 1.15f : 1));
-			int popBoost = (DataStore.HaveUpgrade(3) ? VAL_PIZZACOOLNESS1 : VAL_PIZZAOVERLAY) + (int)((float)coolness / 25 * (DataStore.HaveUpgrade(3) ? 1.1f : 1));
+			int popBoost = (DataStore.HaveUpgrade(3) ? 15 : 10) + (int)((float)coolness / 25 * (DataStore.HaveUpgrade(3) ? 1.1f : 1));
 			
 			Overlay.RemoveOverlay(values[VAL_PIZZAOVERLAY]);
 			
@@ -71,11 +71,11 @@ namespace Pizzarian.disp
 				{
 					if (values[VAL_STARBOMBAINUSE] == 0 && DataStore.HaveUpgrade(12))
 					{
-						if (tick >= 8 && tick < VAL_PIZZACOOLNESS2)
+						if (tick >= 8 && tick < 16)
 						{
 							if (tick == 8)
 								face = Face.Talk;
-							if (tick == VAL_PIZZAOVERLAY)
+							if (tick == 10)
 								face = Face.Blink;
 							if (tick == 12)
 								face = Face.Thank;
@@ -83,12 +83,12 @@ namespace Pizzarian.disp
 							{
 								face = Face.Unthank;
 								MediaHandler.SoundPlay("Shield");
-								Overlay.AddEffect(DataStore.GetPixelwork(6), new Point(pos.X + 8, pos.Y - VAL_PIZZACOOLNESS2));
+								Overlay.AddEffect(DataStore.GetPixelwork(6), new Point(pos.X + 8, pos.Y - 16));
 							}
 						}
-						else if (tick > VAL_LANECHANGE)
+						else if (tick > 32)
 							remove = true;
-						else if (tick >= VAL_PIZZACOOLNESS2)
+						else if (tick >= 16)
 						{
 							Actor target = null;
 							double closest = -1;
@@ -110,10 +110,10 @@ namespace Pizzarian.disp
 					}
 					else
 					{
-						if (tick > VAL_LANECHANGE && values[VAL_LANECHANGE] == 0)
+						if (tick > 32 && values[VAL_LANECHANGE] == 0)
 							velocity = velocity * 7 / 8;
 						
-						if (tick == VAL_LANECHANGE)
+						if (tick == 32)
 							face = Face.Talk;
 						if (tick == 40)
 							face = Face.Blink;
@@ -124,7 +124,7 @@ namespace Pizzarian.disp
 						if (tick > 64)
 							values[VAL_PIZZACOOLNESS2]+=2;
 						else if (tick == 0)
-							values[VAL_PIZZACOOLNESS2] = VAL_PIZZAOVERLAY;
+							values[VAL_PIZZACOOLNESS2] = 10;
 						else if (tick <= 5)
 							values[VAL_PIZZACOOLNESS2]-=2;
 						
@@ -168,9 +168,9 @@ namespace Pizzarian.disp
 										velocity.Y = 0;
 									}
 									
-									if (tick > VAL_LANECHANGE && closest < 32)
+									if (tick > 32 && closest < 32)
 									{
-										values[VAL_LANECHANGE] = VAL_PIZZACOOLNESS2;
+										values[VAL_LANECHANGE] = 16;
 										if (target.Worldprint.Center.Y < Worldprint.Center.Y)
 											fY = -.5f;
 										else if (target.Worldprint.Center.Y > Worldprint.Center.Y)
@@ -186,7 +186,7 @@ namespace Pizzarian.disp
 									else
 										velocity.X = 0;
 									
-									if (tick > VAL_LANECHANGE && closest < VAL_PIZZACOOLNESS2)
+									if (tick > 32 && closest < 16)
 									{
 										values[VAL_LANECHANGE] = 8;
 										if (target.Worldprint.Center.Y < Worldprint.Center.Y)
@@ -202,7 +202,7 @@ namespace Pizzarian.disp
 					}
 				}
 				
-				if (tick >= VAL_FINALDELIVERY + values[VAL_LANECHANGE])
+				if (tick >= 80 + values[VAL_LANECHANGE])
 				{
 					remove = true;
 					return;
@@ -250,11 +250,11 @@ namespace Pizzarian.disp
 				
 				for (int i = 0; i < batchSize; ++i)
 				{
-					Actor act = new Actor(-1, "Star", new Point(Randomize.GetInt(VAL_PIZZACOOLNESS2, TheGame.SCREENWIDTH - VAL_PIZZACOOLNESS2), Randomize.GetInt(VAL_PIZZACOOLNESS2, TheGame.SCREENHEIGHT - VAL_PIZZACOOLNESS2)), false);
+					Actor act = new Actor(-1, "Star", new Point(Randomize.GetInt(16, TheGame.SCREENWIDTH - 16), Randomize.GetInt(16, TheGame.SCREENHEIGHT - 16)), false);
 					act.SetValue(5, -1);
 					act.SetValue(6, 0);
 					act.SetValue(VAL_SPEED, values[VAL_SPEED] / Randomize.GetInt(2, 8));
-					act.SetBaseSource(64 + Randomize.GetInt(0, 3) * VAL_PIZZACOOLNESS2, VAL_PIZZACOOLNESS2 + Randomize.GetInt(0, 1) * VAL_PIZZACOOLNESS2);
+					act.SetBaseSource(64 + Randomize.GetInt(0, 3) * 16, 16 + Randomize.GetInt(0, 1) * 16);
 					act.Load();
 					act.Layer = -2;
 					parent.AddActor(act);
@@ -267,7 +267,7 @@ namespace Pizzarian.disp
 				act.SetValue(5, -1);
 				act.SetValue(6, 0);
 				act.SetValue(VAL_SPEED, values[VAL_SPEED] / (tick % 64 == 0 ? Randomize.GetInt(6, 8) : Randomize.GetInt(2, 5)));
-				act.SetBaseSource(64 + Randomize.GetInt(0, 3) * VAL_PIZZACOOLNESS2, VAL_PIZZACOOLNESS2 + Randomize.GetInt(0, 1) * VAL_PIZZACOOLNESS2);
+				act.SetBaseSource(64 + Randomize.GetInt(0, 3) * 16, 16 + Randomize.GetInt(0, 1) * 16);
 				act.Load();
 				act.Layer = -2;
 				parent.AddActor(act);
@@ -278,7 +278,7 @@ namespace Pizzarian.disp
 		{
 			if (tick % (int)(400f / values[VAL_SPEED]) == 0)
 			{
-				Actor act = new Actor(-1, "Signal", new Point(TheGame.SCREENWIDTH, TheGame.SCREENHEIGHT / 6 - VAL_PIZZACOOLNESS2), false);
+				Actor act = new Actor(-1, "Signal", new Point(TheGame.SCREENWIDTH, TheGame.SCREENHEIGHT / 6 - 16), false);
 				act.SetValue(5, -1);
 				act.SetValue(6, 0);
 				act.SetValue(VAL_SPEED, values[VAL_SPEED]);
@@ -290,7 +290,7 @@ namespace Pizzarian.disp
 			if (tick % (int)(3200f / values[VAL_SPEED]) == 0)
 			for(int x = 1; x <= 4; ++x)
 			{
-				Actor act = new Actor(-1, "Signal", new Point(TheGame.SCREENWIDTH, TheGame.SCREENHEIGHT / 6 * x + TheGame.SCREENHEIGHT / 6 - VAL_PIZZACOOLNESS2), false);
+				Actor act = new Actor(-1, "Signal", new Point(TheGame.SCREENWIDTH, TheGame.SCREENHEIGHT / 6 * x + TheGame.SCREENHEIGHT / 6 - 16), false);
 				act.SetValue(5, -1);
 				act.SetValue(6, 0);
 				act.SetValue(VAL_SPEED, values[VAL_SPEED]);
@@ -303,7 +303,7 @@ namespace Pizzarian.disp
 		
 		void TrafficGenerator()
 		{
-			if (TheGame.Mode != TheGame.GameMode.MindlessFun && !DataStore.HaveUpgrade(11) && tick % MAXVALUES == MAXVALUES - 1 && parent.CurrentMission.CutOffs > VAL_SPEED && values[VAL_SPARKLERINUSE] == 0 && Randomize.GetInt(0, Math.Max(VAL_SHIELDEFFECT - parent.CurrentMission.CutOffs / 2, VAL_PIZZACOOLNESS1)) == 0)
+			if (TheGame.Mode != TheGame.GameMode.MindlessFun && !DataStore.HaveUpgrade(11) && tick % 128 == 127 && parent.CurrentMission.CutOffs > 30 && values[VAL_SPARKLERINUSE] == 0 && Randomize.GetInt(0, Math.Max(60 - parent.CurrentMission.CutOffs / 2, 15)) == 0)
 			{
 				if (parent.Player.Vehicle.VehicleID == 0)
 					values[VAL_SPARKLERINUSE] = 1;
@@ -311,7 +311,7 @@ namespace Pizzarian.disp
 				{
 					Vehicle policeCar = DataStore.GetVehicleByID(12);
 					
-					Actor act = new Actor(-1, "Police", new Point(-32, TheGame.SCREENHEIGHT / 2 - VAL_PIZZACOOLNESS2), false);
+					Actor act = new Actor(-1, "Police", new Point(-32, TheGame.SCREENHEIGHT / 2 - 16), false);
 					act.Load();
 					act.SetVehicle(policeCar.Duplicate());
 					act.UseCameraSpace();
@@ -351,7 +351,7 @@ namespace Pizzarian.disp
 				if (Randomize.GetInt(0, 4) == 0)
 				{
 					Point hPos = new Point(TheGame.SCREENWIDTH, 0);
-					if (!parent.CheckCollisions(UID, hPos.X - VAL_LANECHANGE, hPos.Y, 48, VAL_LANECHANGE))
+					if (!parent.CheckCollisions(UID, hPos.X - 32, hPos.Y, 48, 32))
 					{
 					
 						Actor ambo = new Actor(-1, "Traffic", hPos, false);
@@ -374,7 +374,7 @@ namespace Pizzarian.disp
 					int lane = (values[2]++ % 5) + 1;
 					
 					Point pos = new Point(target.Acceleration >= values[VAL_SPEED] ? -32 : TheGame.SCREENWIDTH, TheGame.SCREENHEIGHT / 6 * lane + TheGame.SCREENHEIGHT / 6 - 44);
-					if (!parent.CheckCollisions(UID, pos.X - 48, pos.Y, 64, VAL_LANECHANGE))
+					if (!parent.CheckCollisions(UID, pos.X - 48, pos.Y, 64, 32))
 					{
 					
 						Actor ambo = new Actor(-1, "Traffic", pos, false);
@@ -415,7 +415,7 @@ namespace Pizzarian.disp
 						values[20] = 1;
 						Pixelwork crit = DataStore.GetPixelwork(1);
 						crit.SetAngle(2.35619449f);
-						this.AddEffect(crit, new Point(-VAL_PIZZAOVERLAY - 6, -8));
+						this.AddEffect(crit, new Point(-16, -8));
 						parent.CurrentMission.Cool(values[VAL_DIRECTION] == -1 ? 2 : 1);
 						parent.CurrentMission.CutOffs += 1;
 						MediaHandler.SoundPlay("CutOff");
@@ -430,7 +430,7 @@ namespace Pizzarian.disp
 						values[21] = 1;
 						Pixelwork crit = DataStore.GetPixelwork(1);
 						crit.SetAngle(.785398185f);
-						this.AddEffect(crit, new Point(VAL_PIZZACOOLNESS2, -8));
+						this.AddEffect(crit, new Point(16, -8));
 						parent.CurrentMission.Cool(values[VAL_DIRECTION] == -1 ? 2 : 1);
 						parent.CurrentMission.CutOffs += 1;
 						MediaHandler.SoundPlay("CutOff");
@@ -445,7 +445,7 @@ namespace Pizzarian.disp
 						values[22] = 1;
 						Pixelwork crit = DataStore.GetPixelwork(1);
 						crit.SetAngle(3.926991f);
-						this.AddEffect(crit, new Point(-VAL_PIZZAOVERLAY - 6, 8));
+						this.AddEffect(crit, new Point(-16, 8));
 						parent.CurrentMission.Cool(values[VAL_DIRECTION] == -1 ? 2 : 1);
 						parent.CurrentMission.CutOffs += 1;
 						MediaHandler.SoundPlay("CutOff");
@@ -460,7 +460,7 @@ namespace Pizzarian.disp
 						values[23] = 1;
 						Pixelwork crit = DataStore.GetPixelwork(1);
 						crit.SetAngle(5.49778748f);
-						this.AddEffect(crit, new Point(VAL_PIZZACOOLNESS2, VAL_PIZZAOVERLAY - 2));
+						this.AddEffect(crit, new Point(16, 8));
 						parent.CurrentMission.Cool(values[VAL_DIRECTION] == -1 ? 2 : 1);
 						parent.CurrentMission.CutOffs += 1;
 						MediaHandler.SoundPlay("CutOff");
@@ -472,7 +472,7 @@ namespace Pizzarian.disp
 				{
 					values[VAL_PIZZACOOLNESS1] = 1;
 					String text = this.vehicle.IsDestroyed ? "HOT!!!" : "COOL!";
-					Pizzarian.disp.Text rexKramerism = new Text(Pizzarian.util.DialogHandler.OutlinedFont, text, this, -4, VAL_PIZZAOVERLAY - 2, Color.White);
+					Pizzarian.disp.Text rexKramerism = new Text(Pizzarian.util.DialogHandler.OutlinedFont, text, this, -4, 8, Color.White);
 					rexKramerism.ApplyEffect(Text.TextEffect.Cool, 1);
 					Pizzarian.util.Overlay.AddText(rexKramerism);
 					AddEffect(Pizzarian.util.DataStore.GetPixelwork(0), Microsoft.Xna.Framework.Point.Zero);
@@ -485,7 +485,7 @@ namespace Pizzarian.disp
 				}
 			}
 			
-			if (pos.X < -MAXVALUES || pos.X > TheGame.SCREENWIDTH + MAXVALUES || pos.Y > TheGame.SCREENHEIGHT || pos.Y < -32)
+			if (pos.X < -128 || pos.X > TheGame.SCREENWIDTH + 128 || pos.Y > TheGame.SCREENHEIGHT || pos.Y < -32)
 			{
 				parent.GetActor(6).SetValue(VAL_ENEMYHP, parent.GetActor(6).GetValue(VAL_ENEMYHP) - 1);
 				remove = true;

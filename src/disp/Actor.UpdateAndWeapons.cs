@@ -100,7 +100,7 @@ namespace Pizzarian.disp
             this.deadeffects.Clear();
 
             // Decrement counters
-            if (this.invulnerable == VAL_DIRECTION)
+            if (this.invulnerable == 31)
             {
                 this.colliding = false;
             }
@@ -148,7 +148,7 @@ namespace Pizzarian.disp
             // Draw effects behind sprite
             foreach (Pixelwork p in this.effects) { p.draw(viewport, batch); }
 
-            if (this.invulnerable % VAL_PIZZACOOLNESS2 <= VAL_PIZZACOOLNESS2/2)
+            if (this.invulnerable % 16 <= 8)
             {
                 // Draw self
                 batch.Draw(this.graphset,
@@ -192,7 +192,7 @@ namespace Pizzarian.disp
                     switch(launchable.ItemID)
                     {
                         case 1: // Pizza Shot
-                            int coolness = (this.Motion.X != 0 ? VAL_PIZZAOVERLAY + (this.vehicle.Coolness / 8) : 0) + (this.Motion.Y != 0 ? 20 + (this.vehicle.Coolness / 4) : 0);
+                            int coolness = (this.Motion.X != 0 ? 10 + (this.vehicle.Coolness / 8) : 0) + (this.Motion.Y != 0 ? 20 + (this.vehicle.Coolness / 4) : 0);
                             Actor pizza = new Actor(-1,
                                                     "Pizza",
                                                     new Point(this.Worldprint.Center.X - 8, this.Worldprint.Top),
@@ -303,7 +303,7 @@ namespace Pizzarian.disp
                             break;
                         case 6: // Missile Launch
                             // First determine offset
-                            Point offset = new Point((VAL_PIZZACOOLNESS2 + Randomize.GetInt(0, 1) * (-VAL_PIZZACOOLNESS2 * 2)), (VAL_PIZZACOOLNESS2 + Randomize.GetInt(0, 1) * (-VAL_PIZZACOOLNESS2 * 2)));
+                            Point offset = new Point((16 + Randomize.GetInt(0, 1) * (-32)), (16 + Randomize.GetInt(0, 1) * (-32)));
 
                             // Vary explosion in random positions around the bomb, must adjust explosion actor to be centered in sprite
                             Actor missile1 = new Actor( -1,
@@ -482,7 +482,7 @@ namespace Pizzarian.disp
                 {
                         // Beamer
                     case 23:
-                        p = DataStore.GetPixelwork(VAL_PIZZAOVERLAY);
+                        p = DataStore.GetPixelwork(10);
                         p.SetAngle(this.orientation == Orientation.Horizontal ? 0 : (float)(Math.PI / 2));
 
                         values[VAL_WEAPONEFFECT] = this.AddEffect(p, new Point((this.orientation == Orientation.Horizontal ? 0 : -2), 0));// Add source object to effect queue with offset to fit better
@@ -620,14 +620,14 @@ namespace Pizzarian.disp
                         break;
                         // Superheated cutter
                     case 25:
-                        if (this.values[VAL_WEAPONTIME] % VAL_LANECHANGE == 0 && this.values[VAL_WEAPONTIME] <= MAXVALUES * 2)
+                        if (this.values[VAL_WEAPONTIME] % 32 == 0 && this.values[VAL_WEAPONTIME] <= 256)
                         {
                             foreach (Pixelwork pixel in this.effects)
                             {
                                 if (pixel.UID == this.values[VAL_WEAPONEFFECT2])
                                 {
                                     // Every 32 frames increase size of cutter up to 8 pixels wide
-                                    strength = (int)MathHelper.Clamp((float)(this.values[VAL_WEAPONTIME] / VAL_LANECHANGE), 2f, 8f);
+                                    strength = (int)MathHelper.Clamp(this.values[VAL_WEAPONTIME] / 32, 2f, 8f);
                                     pixel.SetAcceleration(128 + strength * 16);
                                     pixel.SetSize(strength);
                                     pixel.SetOffset((this.orientation == Orientation.Horizontal ? 0 : -strength / 2), (this.orientation == Orientation.Horizontal ? -strength / 2 : 0));
@@ -640,7 +640,7 @@ namespace Pizzarian.disp
                         break;
                         // LCGR (power)
                     case 27:
-                        if (this.values[VAL_WEAPONTIME] % (VAL_PIZZACOOLNESS2) == 1)
+                        if (this.values[VAL_WEAPONTIME] % 16 == 1)
                         {
                             // Add rapid fire event, every some frames
                             p = DataStore.GetPixelwork(14);
@@ -706,7 +706,7 @@ namespace Pizzarian.disp
                         MediaHandler.SoundStop("Charging");
 
                         // create physicable pixelwork with velocity based on timer
-                        int strength = (int)MathHelper.Clamp((float)(values[VAL_WEAPONTIME] / VAL_LANECHANGE), 2f, 8f);
+                        int strength = (int)MathHelper.Clamp(values[VAL_WEAPONTIME] / 32, 2f, 8f);
 
                         p = DataStore.GetPixelwork(12);
                         p.SetAngle(this.orientation == Orientation.Horizontal ? 0 : (float)(Math.PI / 2));
@@ -736,11 +736,11 @@ namespace Pizzarian.disp
                         // Remove events from image effects
                         StopEffect(this.values[VAL_WEAPONEFFECT]);
 
-                        values[VAL_WEAPONTIME] = -(VAL_PIZZACOOLNESS2 - this.values[VAL_WEAPONTIME] % VAL_PIZZACOOLNESS2);
+                        values[VAL_WEAPONTIME] = -(16 - this.values[VAL_WEAPONTIME] % 16);
                         break;
                         // Ribbon Cannon
                     case 28:
-                        this.values[VAL_WEAPONTIME] = -(VAL_PIZZACOOLNESS2 * 4);
+                        this.values[VAL_WEAPONTIME] = -64;
                         break;
                         // Capacitor weapon
                     case 29:
@@ -805,14 +805,14 @@ namespace Pizzarian.disp
                     p.SetSize(4);
                     this.values[VAL_WEAPONEFFECT] = this.AddEffect(p, new Point(8, -2));
                     break;
-                case VAL_PIZZACOOLNESS2:
+                case 16:
                     this.SetBaseSource(1 * 32, 0);
                     StopEffect(values[VAL_WEAPONEFFECT]);
                     Pixelwork p2 = DataStore.GetPixelwork(23);
                     p2.SetSize(5);
                     this.values[VAL_WEAPONEFFECT] = this.AddEffect(p2, new Point(8, -3));
                     break;
-                case VAL_LANECHANGE:
+                case 32:
                     this.SetBaseSource(2 * 32, 0);
                     StopEffect(this.values[VAL_WEAPONEFFECT]);
                     Pixelwork p3 = DataStore.GetPixelwork(23);
@@ -834,13 +834,13 @@ namespace Pizzarian.disp
                     p4.SetSize(8);
                     this.values[VAL_WEAPONEFFECT] = this.AddEffect(p4, new Point(-8, -4));
                     break;
-                case VAL_PIZZACOOLNESS2 * 5:
+                case 80:
                     this.layer = 4;
                     MediaHandler.SoundPlay("Startup");
                     this.Stop();
                     break;
                 default:
-                    if (this.tick >= VAL_PIZZACOOLNESS2 * 12)
+                    if (this.tick >= 192)
                     {
                         this.remove = true;
                     }
@@ -851,7 +851,7 @@ namespace Pizzarian.disp
             {
                 this.Force(-1.0f * 2, (float)Math.Log10(tick + 2) / 20);
             }
-            else if (this.tick > VAL_PIZZACOOLNESS2 * 5)
+            else if (this.tick > 80)
             {
                 this.Force(1.0f * 3, 0);
             } 
