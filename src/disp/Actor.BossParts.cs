@@ -254,10 +254,10 @@ namespace Pizzarian.disp
                     values[VAL_OFFSETX] += 2;
             }
 
-            Actor fp = parent.GetActor(values[VAL_PARENTID]);
-            if (fp == null) return;
+            Actor parentActor = parent.GetActor(values[VAL_PARENTID]);
+            if (parentActor == null) return;
 
-            pos = new Point(fp.pos.X + values[VAL_OFFSET] + values[VAL_OFFSETX], fp.pos.Y + values[VAL_OFFSETY]);
+            pos = new Point(parentActor.pos.X + values[VAL_OFFSET] + values[VAL_OFFSETX], parentActor.pos.Y + values[VAL_OFFSETY]);
         }
 
         private void MissileLauncher()
@@ -695,18 +695,18 @@ namespace Pizzarian.disp
                 }
             }
 
-            Actor fp = parent.GetActor(values[VAL_PARENTID]);
-            if (fp == null) return;
+            Actor parentActor = parent.GetActor(values[VAL_PARENTID]);
+            if (parentActor == null) return;
 
-            pos = new Point(fp.pos.X + values[VAL_OFFSETX], fp.pos.Y + values[VAL_OFFSETY]);
+            pos = new Point(parentActor.pos.X + values[VAL_OFFSETX], parentActor.pos.Y + values[VAL_OFFSETY]);
         }
 
         private void Hinge()
         {
-            Actor fp = parent.GetActor(values[VAL_PARENTID]);
-            if (fp == null) return;
+            Actor parentActor = parent.GetActor(values[VAL_PARENTID]);
+            if (parentActor == null) return;
 
-            pos = new Point(fp.pos.X + values[VAL_OFFSETX], fp.pos.Y + values[VAL_OFFSETY]);
+            pos = new Point(parentActor.pos.X + values[VAL_OFFSETX], parentActor.pos.Y + values[VAL_OFFSETY]);
 
             if (values[VAL_SHIELDINUSE] == 0 && face != Face.Base && tick % 4 == 0)
             {

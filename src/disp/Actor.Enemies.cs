@@ -15,7 +15,7 @@ namespace Pizzarian.disp
 				ShieldOn();
 			}
 			// make the Police drive after Dex vertically constrained
-			int imax;
+			int factor;
 			float ograv;
 			float reqgrav;
 			
@@ -38,7 +38,7 @@ namespace Pizzarian.disp
 
 				if(values[VAL_SPARKLERINUSE] > 0)// if firing weapon
 				{
-					imax = TheGame.Mode == TheGame.GameMode.MindlessFun ? 3 :
+					factor = TheGame.Mode == TheGame.GameMode.MindlessFun ? 3 :
 						TheGame.Mode == TheGame.GameMode.Fun ? 2 : 1;
 					if(parent.Player.Worldprint.Intersects(new Rectangle(Worldprint.Right, Worldprint.Center.Y - 16,
 						TheGame.SCREENWIDTH, 32)))
@@ -46,7 +46,7 @@ namespace Pizzarian.disp
 
 						if(values[VAL_SPARKLERINUSE] < 64 - (parent.Player.Worldprint.Left - Worldprint.Right) / 8)
 						{
-							parent.Player.Position = new Point(parent.Player.Position.X - (5 - imax), parent.Player.Position.Y);
+							parent.Player.Position = new Point(parent.Player.Position.X - (5 - factor), parent.Player.Position.Y);
 						}
 					}
 					values[VAL_SPARKLERINUSE]--;
@@ -665,15 +665,15 @@ namespace Pizzarian.disp
 						}
 					}
 				}
-				int cou = 0;
-				for(int de = 0; de < values[VAL_ENEMYHP]; de++)
+				int alive = 0;
+				for(int i = 0; i < values[VAL_ENEMYHP]; i++)
 				{
-					if(parent.GetActor(values[VAL_ENEMYWEAPON + de]).GetValue(VAL_ENEMYHP) > 0)
+					if(parent.GetActor(values[VAL_ENEMYWEAPON + i]).GetValue(VAL_ENEMYHP) > 0)
 					{
-						cou++;
+						alive++;
 					}
 				}
-				if(cou == 0 || tick > 1280*(values[VAL_WEAPONPOWER] + 1))
+				if(alive == 0 || tick > 1280*(values[VAL_WEAPONPOWER] + 1))
 				{
 					values[VAL_ENEMYHP] = 0;
 					values[VAL_SLOWDOWN] = 128;
@@ -709,47 +709,47 @@ namespace Pizzarian.disp
 		private void SetUpForm1()
 		{
 			graphset = Loader.LoadTexture("Enemy1");
-			int xd = 0;
-			int yd = 0;
+			int pods = 0;
+			int laser = 0;
 			int wpn = values[VAL_WEAPONPOWER];
 			// vary form for each if possible
 			switch (wpn)
 			{
 				case 0:
-					xd = 2;
+					pods = 2;
 					break;
 				case 1:
-					xd = 2;
-					yd = 1;
+					pods = 2;
+					laser = 1;
 					break;
 			}
 			values[VAL_ENEMYHP] = 0;
-			for(int de = 0; de < xd; de++)
+			for(int i = 0; i < pods; i++)
 			{
-				Actor parg = new Actor(-1, "LaserPod", Point.Zero, false);
-				parg.Load();
-				switch (de)
+				Actor pod = new Actor(-1, "LaserPod", Point.Zero, false);
+				pod.Load();
+				switch (i)
 				{
 					case 0:
-						parg.SetValue(VAL_OFFSETX, -2);
-						parg.SetValue(VAL_OFFSETY, 26);
+						pod.SetValue(VAL_OFFSETX, -2);
+						pod.SetValue(VAL_OFFSETY, 26);
 						break;
 					case 1:
-						parg.SetValue(VAL_OFFSETX, -2);
-						parg.SetValue(VAL_OFFSETY, 88);
+						pod.SetValue(VAL_OFFSETX, -2);
+						pod.SetValue(VAL_OFFSETY, 88);
 						break;
 				}
-				parg.SetValue(VAL_OFFSET, de%2 == 0 ? 0 : 32);
-				if(de >= 2)
+				pod.SetValue(VAL_OFFSET, i%2 == 0 ? 0 : 32);
+				if(i >= 2)
 				{
-					parg.SetValue(VAL_LANECHANGE, 1);
+					pod.SetValue(VAL_LANECHANGE, 1);
 				}
-				parg.SetValue(VAL_PARENTID, UID);
-				parent.AddActor(parg);
-				values[VAL_ENEMYWEAPON + values[VAL_ENEMYHP]] = parg.UID;
+				pod.SetValue(VAL_PARENTID, UID);
+				parent.AddActor(pod);
+				values[VAL_ENEMYWEAPON + values[VAL_ENEMYHP]] = pod.UID;
 				values[VAL_ENEMYHP]++;
 			}
-			if(yd == 1)
+			if(laser == 1)
 			{
 				Actor cann = new Actor(-1, "LaserCannon", Point.Zero, false);
 				cann.Load();

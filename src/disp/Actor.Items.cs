@@ -247,7 +247,7 @@ namespace Pizzarian.disp {
         //PATHFINDERS
         private void RepairDrone() {
             if (this.tick <= 160) {
-                Actor parent = this.parent.GetActor(this.values[VAL_PARENTID]);
+                Actor parentActor = this.parent.GetActor(this.values[VAL_PARENTID]);
 
                 if (this.tick % 48 == 0) {
                     this.facing = this.values[VAL_OFFSETX] >= 0 ? Direction.Left : Direction.Right;
@@ -256,8 +256,8 @@ namespace Pizzarian.disp {
                     Pixelwork p = DataStore.GetPixelwork((int)Pixelworks.Phaser);
                     double angle = 0;
 
-                    double xc = parent.Footprint.Center.X - this.Footprint.Center.X;
-                    double yc = this.Footprint.Center.Y - parent.Footprint.Center.Y;
+                    double xc = parentActor.Footprint.Center.X - this.Footprint.Center.X;
+                    double yc = this.Footprint.Center.Y - parentActor.Footprint.Center.Y;
                     
                     if (yc == 0) {
                         if (xc >= 0) {
@@ -291,16 +291,16 @@ namespace Pizzarian.disp {
 
                     this.AddEffect(p, new Point(0, 0));
                 } else if (this.tick % 48 == 16) {
-                    parent.Vehicle.Repair(1);
-                    Overlay.RemoveOverlay(parent.GetValue(VAL_HPOVERLAY));
+                    parentActor.Vehicle.Repair(1);
+                    Overlay.RemoveOverlay(parentActor.GetValue(VAL_HPOVERLAY));
                     string hp = "";
 
-                    for (int i = 0; i < parent.vehicle.CurrentDurability; ++i) {
+                    for (int i = 0; i < parentActor.vehicle.CurrentDurability; ++i) {
                         hp += DialogHandler.HP;
                     }
 
                     Text t = new Text(DialogHandler.SmallOutlinedFont, hp, TheGame.SCREENWIDTH - 46, TheGame.SCREENHEIGHT - 53, Color.White);
-                    parent.SetValue(VAL_HPOVERLAY, Overlay.AddText(t));
+                    parentActor.SetValue(VAL_HPOVERLAY, Overlay.AddText(t));
 
                     int multiplier = this.orientation == Orientation.Vertical ? 2 : 1;
 
@@ -308,16 +308,16 @@ namespace Pizzarian.disp {
 
                     if (this.values[VAL_OFFSETX] <= 0 && this.values[VAL_OFFSETY] <= 0) {
                         c.SetAngle((float)(3 * Math.PI / 4));
-                        c.SetPos(parent.Worldprint.Center.X - 8 * multiplier, parent.Worldprint.Center.Y - 8);
+                        c.SetPos(parentActor.Worldprint.Center.X - 8 * multiplier, parentActor.Worldprint.Center.Y - 8);
                     } else if (this.values[VAL_OFFSETX] > 0 && this.values[VAL_OFFSETY] <= 0) {
                         c.SetAngle((float)(Math.PI / 4));
-                        c.SetPos(parent.Worldprint.Center.X + 8 * multiplier, parent.Worldprint.Center.Y - 8);
+                        c.SetPos(parentActor.Worldprint.Center.X + 8 * multiplier, parentActor.Worldprint.Center.Y - 8);
                     } else if (this.values[VAL_OFFSETX] <= 0 && this.values[VAL_OFFSETY] > 0) {
                         c.SetAngle((float)(5 * Math.PI / 4));
-                        c.SetPos(parent.Worldprint.Center.X - 8 * multiplier, parent.Worldprint.Center.Y + 8);
+                        c.SetPos(parentActor.Worldprint.Center.X - 8 * multiplier, parentActor.Worldprint.Center.Y + 8);
                     } else if (this.values[VAL_OFFSETX] > 0 && this.values[VAL_OFFSETY] > 0) {
                         c.SetAngle((float)(7 * Math.PI / 4));
-                        c.SetPos(parent.Worldprint.Center.X + 8 * multiplier, parent.Worldprint.Center.Y + 8);
+                        c.SetPos(parentActor.Worldprint.Center.X + 8 * multiplier, parentActor.Worldprint.Center.Y + 8);
                     }
 
                     Overlay.AddEffect(c);
@@ -344,8 +344,8 @@ namespace Pizzarian.disp {
                     }
                 }
 
-                this.pos.X = parent.Footprint.Center.X + this.values[VAL_OFFSETX];
-                this.pos.Y = parent.Footprint.Center.Y + this.values[VAL_OFFSETY] + (this.orientation == Orientation.Horizontal ? -6 : 0);
+                this.pos.X = parentActor.Footprint.Center.X + this.values[VAL_OFFSETX];
+                this.pos.Y = parentActor.Footprint.Center.Y + this.values[VAL_OFFSETY] + (this.orientation == Orientation.Horizontal ? -6 : 0);
             } else {
                 this.pos.Y += 1;
             }

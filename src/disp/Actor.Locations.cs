@@ -14,8 +14,8 @@ namespace Pizzarian.disp
 			{
 				if (!Overlay.IsTransitioning && !Overlay.TransitionedOut)
 				{
-					var eyes = new PizzariaMenu();
-					DialogHandler.OpenMenu(eyes);
+					var menu = new PizzariaMenu();
+					DialogHandler.OpenMenu(menu);
 					values[0] = 1;
 				}
 			}
@@ -478,9 +478,9 @@ namespace Pizzarian.disp
 						|| (values[20] == 1 && values[21] == 1 && values[22] == 1 && values[23] == 1))
 					{
 						values[VAL_PIZZACOOLNESS1] = 20;
-						var dir = new Text(DialogHandler.OutlinedFont, "COOL!", this, 0, 10, Color.White);
-						dir.ApplyEffect(Text.TextEffect.Cool, 1);
-						Overlay.AddText(dir);
+						var text = new Text(DialogHandler.OutlinedFont, "COOL!", this, 0, 10, Color.White);
+						text.ApplyEffect(Text.TextEffect.Cool, 1);
+						Overlay.AddText(text);
 						AddEffect(DataStore.GetPixelwork(0), Point.Zero);
 						MediaHandler.SoundPlay("Cool");
                         parent.CurrentMission.Cool(8);
