@@ -711,9 +711,8 @@ namespace Pizzarian.disp
 			graphset = Loader.LoadTexture("Enemy1");
 			int pods = 0;
 			int laser = 0;
-			int wpn = values[VAL_WEAPONPOWER];
 			// vary form for each if possible
-			switch (wpn)
+			switch (values[VAL_WEAPONPOWER])
 			{
 				case 0:
 					pods = 2;

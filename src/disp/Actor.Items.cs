@@ -127,7 +127,7 @@ namespace Pizzarian.disp {
             }
 
             if (this.values[VAL_SLOWDOWN] > 0 && tick % values[VAL_BOMBINUSE] == 0) {
-                this.Position = new Point((int)(this.values[VAL_DIRECTION] == 0 ? TheGame.SCREENWIDTH : -32), this.values[VAL_TARGETPOS] + Randomize.GetInt(-this.values[VAL_WEAPONPOWER], this.values[VAL_WEAPONPOWER]));
+                this.Position = new Point(this.values[VAL_DIRECTION] == 0 ? TheGame.SCREENWIDTH : -32, this.values[VAL_TARGETPOS] + Randomize.GetInt(-this.values[VAL_WEAPONPOWER], this.values[VAL_WEAPONPOWER]));
 
                 Pixelwork p = DataStore.GetPixelwork((int)Pixelworks.Occupant);
                 p.SetSize(this.values[VAL_WEAPONPOWER] * 2);
@@ -172,7 +172,7 @@ namespace Pizzarian.disp {
             if (this.values[0] == 0) {
                 Pizzarian.util.MediaHandler.SoundPlay("Startup");
                 this.values[0] = 1;
-                this.values[1] = 384 + ((int)TheGame.Mode != 0 ? 0 : 128);
+                this.values[1] = 384 + (TheGame.Mode != TheGame.GameMode.MindlessFun ? 0 : 128);
                 this.parent.Player.ShieldOn();
             } else if (this.values[0] == 1) {
                 if (this.values[1] > 64 && this.values[1] % 64 == 0) {

@@ -290,7 +290,6 @@ namespace Pizzarian.disp
                     {
                         values[0] = 2;
                         values[1] = 0; values[2] = 1;
-                        int pizzacoolness1 = VAL_PIZZACOOLNESS1;
                         int i = Randomize.GetInt(0, 15 - 1);
                         i = (i == values[3] ? (i + 1) % 15 : i);
                         values[3] = i;

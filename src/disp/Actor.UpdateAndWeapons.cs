@@ -780,7 +780,7 @@ namespace Pizzarian.disp
         {
             if (!this.player)
             {
-                this.Force((float)values[5], (float)values[6]);
+                this.Force(values[5], values[6]);
                 if ((values[5] < 0 && this.pos.X < -32 ||
                     values[5] > 0 && this.pos.X > (TheGame.SCREENWIDTH + 32) ||
                         values[6] < 0 && this.pos.Y < -32 ||

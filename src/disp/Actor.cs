@@ -717,8 +717,7 @@ namespace Pizzarian.disp
 			Rectangle fp2 = b.Footprint;
 
 			// get the bounding rect
-			Rectangle boundingrect = Rectangle.Empty;
-			boundingrect = Rectangle.Intersect(fp1, fp2);
+			Rectangle boundingrect = Rectangle.Intersect(fp1, fp2);
 
 			// do the logic for the correct new starting points of each image
 			int bx = boundingrect.X - ((fp1.X < fp2.X) ? fp1.X : fp2.X);
@@ -788,8 +787,7 @@ namespace Pizzarian.disp
 			Rectangle fp2 = b;
 
 			// get the bounding rect
-			Rectangle boundingrect = Rectangle.Empty;
-			boundingrect = Rectangle.Intersect(fp1, fp2);
+			Rectangle boundingrect = Rectangle.Intersect(fp1, fp2);
 
 			// do the logic for the correct new starting points of each image
 			int bx = boundingrect.X - ((fp1.X < fp2.X) ? fp1.X : fp2.X);
