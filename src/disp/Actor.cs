@@ -518,16 +518,16 @@ namespace Pizzarian.disp
 							footprint = new Rectangle(0, 0, 8, 8);
 						}
 						break;
-					case 20:	// AI_HOMING - from boss1
+					case 20:	// AI_HOME
 						this.logic = new Logic(Home);
 						break;
-					case 21:	// AI_POLICE - from boss1
+					case 21:	// AI_POLICE
 						this.logic = new Logic(Police);
 						break;
-					case 22:	// AI_MISSILE - from boss1
+					case 22:	// AI_MISSILE
 						this.logic = new Logic(MissileLauncher);
 						break;
-					case 23:	// AI_CANNON - from boss3
+					case 23:	// AI_CANNON
 						if (values[VAL_STARBOMBAINUSE] == 0)
 						{
 							this.logic = new Logic(LaserCannon);
@@ -539,21 +539,21 @@ namespace Pizzarian.disp
 							graphsize = new Point(32, 32);
 						}
 						break;
-					case 24:	// AI_CLOUDSPAWNER - from boss3
+					case 24:	// AI_CLOUDSPAWNER
 						this.logic = new Logic(Cloudspawner);
 						this.layer = -1;
 						break;
-					case 25:	// AI_LASERPOD - from boss3
+					case 25:	// AI_LASERPOD
 						this.logic = new Logic(LaserPod);
 						break;
-					case 26:	// AI_SHIELDMOVER - from boss3
+					case 26:	// AI_SHIELDMOVER
 						this.logic = new Logic(EnemyShield);
 						this.layer = 2;
 						break;
-					case 27:	// AI_PROJECTILE - from boss3
+					case 27:	// AI_PROJECTILE
 						this.logic = new Logic(Missile);
 						break;
-					case 28:	// AI_HINGE - from boss2
+					case 28:	// AI_HINGE
 						this.logic = new Logic(Hinge);
 						this.layer = 1;
 						break;
