@@ -21,9 +21,6 @@ namespace Pizzarian.util
 
         public static string GetCurrentStardate()
         {
-            int sd = DataStore.stardate / 1 % 60;
-            int mn = DataStore.stardate / 60 % 60;
-            int h = DataStore.stardate / 360 % 24;
             int d = DataStore.stardate / 86400 % 30;
             int m = DataStore.stardate / 2592000 % 12;
             int y = DataStore.stardate / 31104000 + 2010;
@@ -33,12 +30,8 @@ namespace Pizzarian.util
 
         public static string GetCurrentStartime()
         {
-            int sd = DataStore.stardate / 1 % 60;
             int mn = DataStore.stardate / 60 % 60;
             int h = DataStore.stardate / 3600 % 24;
-            int d = DataStore.stardate / 86400 % 30;
-            int m = DataStore.stardate / 2592000 % 12;
-            int y = DataStore.stardate / 31104000 + 2010;
 
             return (h.ToString("00") + ":" + mn.ToString("00"));
         }
@@ -122,13 +115,13 @@ namespace Pizzarian.util
             get { return DataStore.totalmoneyearned; }
             set 
             {
-                int together = DataStore.totalmoneyearned;
+                int previous = DataStore.totalmoneyearned;
                 DataStore.totalmoneyearned = value;
 
                 if (SteamHandler.CanWeSteam) { SteamHandler.RequestStatAssignment("s_money", DataStore.totalmoneyearned); }
                 if (!TheGame.LoadingFile)
                 {
-                    if (together < 2500 && DataStore.totalmoneyearned >= 2500 && DataStore.totalmoneyearned < 10000)
+                    if (previous < 2500 && DataStore.totalmoneyearned >= 2500 && DataStore.totalmoneyearned < 10000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Earned over $2500!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -136,7 +129,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 10000 && DataStore.totalmoneyearned >= 10000 && DataStore.totalmoneyearned < 50000)
+                    else if (previous < 10000 && DataStore.totalmoneyearned >= 10000 && DataStore.totalmoneyearned < 50000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Earned over $10000!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -144,7 +137,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 50000 && DataStore.totalmoneyearned >= 50000 && DataStore.totalmoneyearned < 250000)
+                    else if (previous < 50000 && DataStore.totalmoneyearned >= 50000 && DataStore.totalmoneyearned < 250000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Earned over $50000!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -152,7 +145,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 250000 && DataStore.totalmoneyearned >= 250000 && DataStore.totalmoneyearned < 1000000)
+                    else if (previous < 250000 && DataStore.totalmoneyearned >= 250000 && DataStore.totalmoneyearned < 1000000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Earned over $250000!!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -160,7 +153,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 1000000 && DataStore.totalmoneyearned >= 1000000)
+                    else if (previous < 1000000 && DataStore.totalmoneyearned >= 1000000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Earned over $1000000!!!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -182,13 +175,13 @@ namespace Pizzarian.util
             get { return DataStore.totaldistance; }
             set
             {
-                int together = DataStore.totaldistance;
+                int previous = DataStore.totaldistance;
                 DataStore.totaldistance = value;
 
                 if (SteamHandler.CanWeSteam) { SteamHandler.RequestStatAssignment("s_distance", DataStore.totaldistance); }
                 if (!TheGame.LoadingFile)
                 {
-                    if (together < 5000 && DataStore.totaldistance >= 5000 && DataStore.totaldistance < 25000)
+                    if (previous < 5000 && DataStore.totaldistance >= 5000 && DataStore.totaldistance < 25000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Traveled over 5000sm!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -196,7 +189,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 25000 && DataStore.totaldistance >= 25000 && DataStore.totaldistance < 100000)
+                    else if (previous < 25000 && DataStore.totaldistance >= 25000 && DataStore.totaldistance < 100000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Traveled over 25000sm!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -204,7 +197,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 100000 && DataStore.totaldistance >= 100000 && DataStore.totaldistance < 500000)
+                    else if (previous < 100000 && DataStore.totaldistance >= 100000 && DataStore.totaldistance < 500000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Traveled over 100000sm!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -212,7 +205,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 500000 && DataStore.totaldistance >= 500000 && DataStore.totaldistance < 2500000)
+                    else if (previous < 500000 && DataStore.totaldistance >= 500000 && DataStore.totaldistance < 2500000)
                     {
                         if (SteamHandler.CanWeSteam)
                         {
@@ -226,7 +219,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 2500000 && DataStore.totaldistance >= 2500000)
+                    else if (previous < 2500000 && DataStore.totaldistance >= 2500000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Traveled over 2500000sm!!!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -254,13 +247,13 @@ namespace Pizzarian.util
             get { return DataStore.deliverysuccess; }
             set
             {
-                int together = DataStore.deliverysuccess;
+                int previous = DataStore.deliverysuccess;
                 DataStore.deliverysuccess = value;
 
                 if (SteamHandler.CanWeSteam) { SteamHandler.RequestStatAssignment("s_deliveries", DataStore.deliverysuccess); }
                 if (!TheGame.LoadingFile)
                 {
-                    if (together < 50 && DataStore.deliverysuccess >= 50 && DataStore.deliverysuccess < 250)
+                    if (previous < 50 && DataStore.deliverysuccess >= 50 && DataStore.deliverysuccess < 250)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Delivered 50 pizzas!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -268,7 +261,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 250 && DataStore.deliverysuccess >= 250 && DataStore.deliverysuccess < 1000)
+                    else if (previous < 250 && DataStore.deliverysuccess >= 250 && DataStore.deliverysuccess < 1000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Delivered 250 pizzas!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -276,7 +269,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 1000 && DataStore.deliverysuccess >= 1000 && DataStore.deliverysuccess < 5000)
+                    else if (previous < 1000 && DataStore.deliverysuccess >= 1000 && DataStore.deliverysuccess < 5000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Delivered 1000 pizzas!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -284,7 +277,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 5000 && DataStore.deliverysuccess >= 5000 && DataStore.deliverysuccess < 25000)
+                    else if (previous < 5000 && DataStore.deliverysuccess >= 5000 && DataStore.deliverysuccess < 25000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Delivered 5000 pizzas!!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -292,7 +285,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 25000 && DataStore.deliverysuccess >= 25000)
+                    else if (previous < 25000 && DataStore.deliverysuccess >= 25000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Delivered 25000 pizzas!!!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -331,13 +324,13 @@ namespace Pizzarian.util
             get { return DataStore.wrecks; }
             set 
             {
-                int together = DataStore.wrecks;
+                int previous = DataStore.wrecks;
                 DataStore.wrecks = value;
 
                 if (SteamHandler.CanWeSteam) { SteamHandler.RequestStatAssignment("s_wrecks", DataStore.wrecks); }
                 if (!TheGame.LoadingFile)
                 {
-                    if (together < 5 && DataStore.wrecks >= 5 && DataStore.wrecks < 10)
+                    if (previous < 5 && DataStore.wrecks >= 5 && DataStore.wrecks < 10)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Wrecked 5 times...", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -345,7 +338,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 10 && DataStore.wrecks >= 10 && DataStore.wrecks < 25)
+                    else if (previous < 10 && DataStore.wrecks >= 10 && DataStore.wrecks < 25)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Wrecked 10 times...", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -353,7 +346,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 25 && DataStore.wrecks >= 25 && DataStore.wrecks < 75)
+                    else if (previous < 25 && DataStore.wrecks >= 25 && DataStore.wrecks < 75)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Wrecked 25 times...", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -361,7 +354,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 75 && DataStore.wrecks >= 75 && DataStore.wrecks < 200)
+                    else if (previous < 75 && DataStore.wrecks >= 75 && DataStore.wrecks < 200)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Wrecked 75 times...", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -369,7 +362,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 200 && DataStore.wrecks >= 200)
+                    else if (previous < 200 && DataStore.wrecks >= 200)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Wrecked 200 times...", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -385,13 +378,13 @@ namespace Pizzarian.util
             get { return DataStore.wreckscaused; }
             set
             {
-                int together = DataStore.wreckscaused;
+                int previous = DataStore.wreckscaused;
                 DataStore.wreckscaused = value;
 
                 if (SteamHandler.CanWeSteam) { SteamHandler.RequestStatAssignment("s_caused", DataStore.wreckscaused); }
                 if (!TheGame.LoadingFile)
                 {
-                    if (together < 10 && DataStore.wreckscaused >= 10 && DataStore.wreckscaused < 25)
+                    if (previous < 10 && DataStore.wreckscaused >= 10 && DataStore.wreckscaused < 25)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Caused 10 wrecks!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -399,7 +392,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 25 && DataStore.wreckscaused >= 25 && DataStore.wreckscaused < 75)
+                    else if (previous < 25 && DataStore.wreckscaused >= 25 && DataStore.wreckscaused < 75)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Caused 25 wrecks!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -407,7 +400,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 75 && DataStore.wreckscaused >= 75 && DataStore.wreckscaused < 200)
+                    else if (previous < 75 && DataStore.wreckscaused >= 75 && DataStore.wreckscaused < 200)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Caused 75 wrecks!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -415,7 +408,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 200 && DataStore.wreckscaused >= 200 && DataStore.wreckscaused < 500)
+                    else if (previous < 200 && DataStore.wreckscaused >= 200 && DataStore.wreckscaused < 500)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Caused 200 wrecks!!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -423,7 +416,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 500 && DataStore.wreckscaused >= 500)
+                    else if (previous < 500 && DataStore.wreckscaused >= 500)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Caused 500 wrecks!!!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -440,13 +433,13 @@ namespace Pizzarian.util
             get { return DataStore.totalliabilities; }
             set
             {
-                int together = DataStore.totalliabilities;
+                int previous = DataStore.totalliabilities;
                 DataStore.totalliabilities = value;
 
                 if (SteamHandler.CanWeSteam) { SteamHandler.RequestStatAssignment("s_liabilities", DataStore.totalliabilities); }
                 if (!TheGame.LoadingFile)
                 {
-                    if (together < 100 && DataStore.totalliabilities >= 100 && DataStore.totalliabilities < 500)
+                    if (previous < 100 && DataStore.totalliabilities >= 100 && DataStore.totalliabilities < 500)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Caused $100 in damages!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -454,7 +447,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 500 && DataStore.totalliabilities >= 500 && DataStore.totalliabilities < 2500)
+                    else if (previous < 500 && DataStore.totalliabilities >= 500 && DataStore.totalliabilities < 2500)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Caused $500 in damages!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -462,7 +455,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 2500 && DataStore.totalliabilities >= 2500 && DataStore.totalliabilities < 10000)
+                    else if (previous < 2500 && DataStore.totalliabilities >= 2500 && DataStore.totalliabilities < 10000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Caused $2500 in damages!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -470,7 +463,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 10000 && DataStore.totalliabilities >= 10000 && DataStore.totalliabilities < 50000)
+                    else if (previous < 10000 && DataStore.totalliabilities >= 10000 && DataStore.totalliabilities < 50000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Caused $10000 in damages!!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -478,7 +471,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 50000 && DataStore.totalliabilities >= 50000)
+                    else if (previous < 50000 && DataStore.totalliabilities >= 50000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Caused $50000 in damages!!!", 42, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -494,13 +487,13 @@ namespace Pizzarian.util
             get { return DataStore.enemiesdestroyed; }
             set
             {
-                int together = DataStore.enemiesdestroyed;
+                int previous = DataStore.enemiesdestroyed;
                 DataStore.enemiesdestroyed = value;
 
                 if (SteamHandler.CanWeSteam) { SteamHandler.RequestStatAssignment("s_competitors", DataStore.enemiesdestroyed); }
                 if (!TheGame.LoadingFile && !TheGame.STEAMMODE)
                 {
-                    if (together < 5 && DataStore.enemiesdestroyed >= 5 && DataStore.enemiesdestroyed < 10)
+                    if (previous < 5 && DataStore.enemiesdestroyed >= 5 && DataStore.enemiesdestroyed < 10)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Destroyed 5 competitor ships!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -508,7 +501,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 10 && DataStore.enemiesdestroyed >= 10 && DataStore.enemiesdestroyed < 25)
+                    else if (previous < 10 && DataStore.enemiesdestroyed >= 10 && DataStore.enemiesdestroyed < 25)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Destroyed 10 competitor ships!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -516,7 +509,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 25 && DataStore.enemiesdestroyed >= 25 && DataStore.enemiesdestroyed < 75)
+                    else if (previous < 25 && DataStore.enemiesdestroyed >= 25 && DataStore.enemiesdestroyed < 75)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Destroyed 25 competitor ships!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -524,7 +517,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 75 && DataStore.enemiesdestroyed >= 75 && DataStore.enemiesdestroyed < 200)
+                    else if (previous < 75 && DataStore.enemiesdestroyed >= 75 && DataStore.enemiesdestroyed < 200)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Destroyed 75 competitor ships!!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -532,7 +525,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 200 && DataStore.enemiesdestroyed >= 200)
+                    else if (previous < 200 && DataStore.enemiesdestroyed >= 200)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, "Destroyed 200 competitor ships!!!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -548,13 +541,13 @@ namespace Pizzarian.util
             get { return DataStore.sharks; }
             set 
             {
-                int together = DataStore.sharks;
+                int previous = DataStore.sharks;
                 DataStore.sharks = value;
 
                 if (SteamHandler.CanWeSteam) { SteamHandler.RequestStatAssignment("s_sharks", DataStore.sharks); }
                 if (!TheGame.LoadingFile)
                 {
-                    if (together < 10 && DataStore.sharks >= 10 && DataStore.sharks < 50)
+                    if (previous < 10 && DataStore.sharks >= 10 && DataStore.sharks < 50)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, LocalizationHandler.GetPhrase("sharked", "10"), 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -562,7 +555,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 50 && DataStore.sharks >= 50 && DataStore.sharks < 250)
+                    else if (previous < 50 && DataStore.sharks >= 50 && DataStore.sharks < 250)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, LocalizationHandler.GetPhrase("sharked", "50"), 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -570,7 +563,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 250 && DataStore.sharks >= 250 && DataStore.sharks < 1000)
+                    else if (previous < 250 && DataStore.sharks >= 250 && DataStore.sharks < 1000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, LocalizationHandler.GetPhrase("sharked", "250"), 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -578,7 +571,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 1000 && DataStore.sharks >= 1000 && DataStore.sharks < 5000)
+                    else if (previous < 1000 && DataStore.sharks >= 1000 && DataStore.sharks < 5000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, LocalizationHandler.GetPhrase("sharked", "1000") + "!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -586,7 +579,7 @@ namespace Pizzarian.util
                         Overlay.AddText(txt, true);
                         MediaHandler.SoundPlay("Accept");
                     }
-                    else if (together < 5000 && DataStore.sharks >= 5000)
+                    else if (previous < 5000 && DataStore.sharks >= 5000)
                     {
                         disp.Text txt = new disp.Text(DialogHandler.OutlinedFont, LocalizationHandler.GetPhrase("sharked", "5000") + "!!", 40, 4, Color.White);
                         txt.ApplyEffect(disp.Text.TextEffect.Cool);
@@ -685,9 +678,9 @@ namespace Pizzarian.util
         {
             if (!DataStore.defeatedbp)
             {
-                float RU = (float)5000;
-                float BP = (float)10000;
-                return (((float)DataStore.popularity / ((float)DataStore.popularity + RU + BP)) * 100);
+                float RU = 5000f;
+                float BP = 10000f;
+                return ((DataStore.popularity / (DataStore.popularity + RU + BP)) * 100);
             }
             return 100;
         }
@@ -964,12 +957,12 @@ namespace Pizzarian.util
                 for (int n = 0; n < len; n++) { desc[n] = (char)data[p++]; }
                 string ds = new string(desc);
 
-                int strength = FileHandler.ByteToSignedInt(data[p]); p++;
-                float cool = FileHandler.ByteToFloat(data[p++]);
-                float frames = FileHandler.ByteToFloat(data[p], data[p + 1]); p += 2;
-                float offx = FileHandler.ByteToFloat(data[p++]); offx = (offx <= 16 ? offx : offx - 32);
+                int coolnessfactor = FileHandler.ByteToSignedInt(data[p]); p++;
+                float mass = FileHandler.ByteToFloat(data[p++]);
+                float power = FileHandler.ByteToFloat(data[p], data[p + 1]); p += 2;
+                float boost = FileHandler.ByteToFloat(data[p++]); boost = (boost <= 16 ? boost : boost - 32);
 
-                int divs = FileHandler.ByteToInt(data[p]); p++;
+                int fueluse = FileHandler.ByteToInt(data[p]); p++;
 
                 len = FileHandler.ByteToInt(data[p++]);
                 char[] plns = new char[len];
@@ -990,10 +983,10 @@ namespace Pizzarian.util
                     case 25: price -= 2800; break;
                     case 24: price -= 500; break;
 
-                    case 14: frames -= 10.0f; break;
+                    case 14: power -= 10.0f; break;
                 }
 
-                DataStore.options[i] = new disp.Option(id, opts[i].Substring(9, opts[i].IndexOf('.') - 9), (disp.Option.Type)type, nm, ds, price, strength, cool, frames, offx, divs, pla);
+                DataStore.options[i] = new disp.Option(id, opts[i].Substring(9, opts[i].IndexOf('.') - 9), (disp.Option.Type)type, nm, ds, price, coolnessfactor, mass, power, boost, fueluse, pla);
             }
 
             string[] vhs = FileHandler.GetFilesInFolder("DATA\\obj\\", "vhc");
@@ -1017,8 +1010,8 @@ namespace Pizzarian.util
                 for (int n = 0; n < len; n++) { slug[n] = (char)data[p++]; }
                 string nslug = new string(slug);
 
-                int pt = FileHandler.ByteToInt(data[p], data[p + 1]); p += 2;
-                int ht = FileHandler.ByteToInt(data[p], data[p + 1], data[p + 2]); p += 3;
+                int year = FileHandler.ByteToInt(data[p], data[p + 1]); p += 2;
+                int miles = FileHandler.ByteToInt(data[p], data[p + 1], data[p + 2]); p += 3;
                 int cost = FileHandler.ByteToInt(data[p], data[p + 1]); p += 2;
 
                 len = FileHandler.ByteToInt(data[p++]);
@@ -1026,10 +1019,10 @@ namespace Pizzarian.util
                 for (int n = 0; n < len; n++) { desc[n] = (char)data[p++]; }
                 string ds = new string(desc);
 
-                float swiv = FileHandler.ByteToFloat(data[p++]);
-                int clicks = FileHandler.ByteToInt(data[p]); p++;
-                int divs = FileHandler.ByteToInt(data[p]); p++;
-                int frames = FileHandler.ByteToInt(data[p]); p++;
+                float mass = FileHandler.ByteToFloat(data[p++]);
+                int coolnessfactor = FileHandler.ByteToInt(data[p]); p++;
+                int maxdurability = FileHandler.ByteToInt(data[p]); p++;
+                int baycapacity = FileHandler.ByteToInt(data[p]); p++;
                 int pt1 = FileHandler.ByteToInt(data[p]); p++;
                 int pt2 = FileHandler.ByteToInt(data[p]); p++;
                 int pt3 = FileHandler.ByteToInt(data[p]); p++;
@@ -1047,7 +1040,7 @@ namespace Pizzarian.util
                     case 5: break;
                 }
 
-                DataStore.vehicles[i] = new disp.Vehicle(id, nm, nslug, pt, ds, ht, cost, swiv, clicks, frames, divs);
+                DataStore.vehicles[i] = new disp.Vehicle(id, nm, nslug, year, ds, miles, cost, mass, coolnessfactor, baycapacity, maxdurability);
                 DataStore.vehicles[i].SetPaint(DataStore.GetOptionByID(pt1));
                 DataStore.vehicles[i].SetEngine(DataStore.GetOptionByID(pt2));
                 DataStore.vehicles[i].SetEngineMod(DataStore.GetOptionByID(pt3));
@@ -1079,7 +1072,7 @@ namespace Pizzarian.util
                 for (int n = 0; n < len; n++) { desc[n] = (char)data[p++]; }
                 string ds = new string(desc);
 
-                int strength = FileHandler.ByteToInt(data[p]); p++;
+                int maxcount = FileHandler.ByteToInt(data[p]); p++;
 
                 if (nm == "Star Bomba")
                 {
@@ -1089,19 +1082,19 @@ namespace Pizzarian.util
                 switch (id)
                 {
                     case 2:
-                        price -= 25; strength = 10;
+                        price -= 25; maxcount = 10;
                         break;
                     case 3:
                         price -= 25;
                         break;
                     case 4:
-                        price -= 50; strength = 5;
+                        price -= 50; maxcount = 5;
                         break;
                     case 5:
                         break;
                 }
 
-                DataStore.items[i] = new disp.Item(id, nm, nm.Substring(0, 1), ds, price, strength);
+                DataStore.items[i] = new disp.Item(id, nm, nm.Substring(0, 1), ds, price, maxcount);
             }
 
             DataStore.items[itms.Length] = new disp.Item(6, "Repair Drone", "R", "A small robot that can repair your ship while you're on a mission.", 500, 1);
