@@ -217,7 +217,7 @@ namespace Pizzarian.util
 
             if (DataStore.GetPopularity() < 32000)
             {
-                enemytype = (int)MathHelper.Clamp((float)(DataStore.GetPopularity() - 4000) / 4000.00f, 0, 4);
+                enemytype = (int)MathHelper.Clamp((DataStore.GetPopularity() - 4000) / 4000.00f, 0, 4);
             }
             else
             {
@@ -277,7 +277,7 @@ namespace Pizzarian.util
                 }
             }
 
-            Map map = new Map(this, 0, "Background", -4, 1, Point.Zero, false, false, Point.Zero, new Rectangle(0 + 16, 0 + 16, 0, 0),
+            Map map = new Map(this, 0, "Background", -4, 1, Point.Zero, false, false, Point.Zero, new Rectangle(16, 16, 0, 0),
                 Loader.LoadTexture("PTiles"), roadtiles, new Point(16, 16), new Point(width, depth), Point.Zero);
 
             Actor stars = new Actor(5, "Stars", Point.Zero, false);
@@ -365,7 +365,7 @@ namespace Pizzarian.util
 
             List<Tile[,]> mapdetails = new List<Tile[,]>();
 
-            CompiledMap map = new CompiledMap(this, 0, "Full", 0, 1, Point.Zero, false, false, Point.Zero, new Rectangle(0 + 16, 0 + 16, 0, 0),
+            CompiledMap map = new CompiledMap(this, 0, "Full", 0, 1, Point.Zero, false, false, Point.Zero, new Rectangle(16, 16, 0, 0),
                 Loader.LoadTexture("PTiles"), new Point(16, 16), new Point(width, depth), Point.Zero);
 
             Tile[,] roadtiles = new Tile[width, depth];
@@ -734,23 +734,23 @@ namespace Pizzarian.util
 
             for (int i = 0; i < mapcount; i++)
             {
-                Map tile = loadMap(leveldata, j);
-                if (tile == null)
+                Map map = loadMap(leveldata, j);
+                if (map == null)
                 {
                     return false;
                 }
                 else
                 {
-                    mapsize.X = Math.Max(mapsize.X, tile.MapSize.X);
-                    mapsize.Y = Math.Max(mapsize.Y, tile.MapSize.Y);
-                    displaysize.X = Math.Max(displaysize.X, tile.Bounds.Width * tile.MapSize.X);
-                    displaysize.Y = Math.Max(displaysize.Y, tile.Bounds.Height * tile.MapSize.Y);
+                    mapsize.X = Math.Max(mapsize.X, map.MapSize.X);
+                    mapsize.Y = Math.Max(mapsize.Y, map.MapSize.Y);
+                    displaysize.X = Math.Max(displaysize.X, map.Bounds.Width * map.MapSize.X);
+                    displaysize.Y = Math.Max(displaysize.Y, map.Bounds.Height * map.MapSize.Y);
 
-                    gameobjects.Add(tile);
-                    j += FileHandler.MapDataSize + (tile.MapSize.X * tile.MapSize.Y * FileHandler.TileDataSize);
-                    if (i == 0 || tile.Layer == 0)
+                    gameobjects.Add(map);
+                    j += FileHandler.MapDataSize + (map.MapSize.X * map.MapSize.Y * FileHandler.TileDataSize);
+                    if (i == 0 || map.Layer == 0)
                     {
-                        refmap = tile;
+                        refmap = map;
                     }
                 }
             }
@@ -1357,9 +1357,7 @@ namespace Pizzarian.util
                                     {
                                         Actor b = (Actor)e;
 
-                                        bool elementscollide = false;
-
-                                        elementscollide = b.Worldprint.Intersects(a.Worldprint);
+                                        bool elementscollide = b.Worldprint.Intersects(a.Worldprint);
                                         if (b != a && b.IsCollidable && !b.IsColliding)
                                         {
                                             if (elementscollide)
@@ -1375,13 +1373,13 @@ namespace Pizzarian.util
                                                     else if (mission != null && !mission.IsInTransit)
                                                     {
                                                         bool aispizza = a.Name == "Pizza";
-                                                        bool ebispizza = b.Name == "Pizza";
-                                                        bool eadelivery = a.Name == "Delivery";
-                                                        bool ebdelivery = b.Name == "Delivery";
+                                                        bool bispizza = b.Name == "Pizza";
+                                                        bool aisdelivery = a.Name == "Delivery";
+                                                        bool bisdelivery = b.Name == "Delivery";
 
                                                         if (aispizza)
                                                         {
-                                                            if (ebdelivery)
+                                                            if (bisdelivery)
                                                             {
                                                                 a.DoAction(b);
                                                                 b.DoAction(a);
@@ -1928,36 +1926,36 @@ namespace Pizzarian.util
                                             Overlay.TransitionOut();
                                         }
                                         DataStore.TotalDistance += mission.TotalDistance;
-                                        String resultshull = "";
-                                        resultshull += "$" + (DataStore.GetPlayerCurrency() - mission.StartingCurrency) + '\n';
-                                        resultshull += (mission.RecordLength ? DialogHandler.SYMBOLSMILE2 + " " : "") + mission.TimeTaken + '\n';
-                                        resultshull += (mission.RecordDeliveries ? DialogHandler.SYMBOLSMILE + " " : "") + mission.PizzasDelivered + "/" + mission.TotalDeliveries + '\n';
-                                        resultshull += (mission.RecordDistance ? DialogHandler.SYMBOLSMILE + " " : "") + mission.TotalDistance + "sm";
+                                        String wreckresults = "";
+                                        wreckresults += "$" + (DataStore.GetPlayerCurrency() - mission.StartingCurrency) + '\n';
+                                        wreckresults += (mission.RecordLength ? DialogHandler.SYMBOLSMILE2 + " " : "") + mission.TimeTaken + '\n';
+                                        wreckresults += (mission.RecordDeliveries ? DialogHandler.SYMBOLSMILE + " " : "") + mission.PizzasDelivered + "/" + mission.TotalDeliveries + '\n';
+                                        wreckresults += (mission.RecordDistance ? DialogHandler.SYMBOLSMILE + " " : "") + mission.TotalDistance + "sm";
 
-                                        String strnamehull = "";
-                                        strnamehull += LocalizationHandler.GetPhrase("totalearnings") + '\n';
-                                        strnamehull += LocalizationHandler.GetPhrase("timetaken") + '\n';
-                                        strnamehull += LocalizationHandler.GetPhrase("pizzasdelivered") + '\n';
-                                        strnamehull += LocalizationHandler.GetPhrase("distancetraveled");
+                                        String wrecklabels = "";
+                                        wrecklabels += LocalizationHandler.GetPhrase("totalearnings") + '\n';
+                                        wrecklabels += LocalizationHandler.GetPhrase("timetaken") + '\n';
+                                        wrecklabels += LocalizationHandler.GetPhrase("pizzasdelivered") + '\n';
+                                        wrecklabels += LocalizationHandler.GetPhrase("distancetraveled");
                                         if (TheGame.Mode == TheGame.GameMode.Fun || TheGame.Mode == TheGame.GameMode.ChallengingFun)
                                         {
                                             if (TheGame.Mode == TheGame.GameMode.ChallengingFun) // fuel and liabilities in challenging mode
                                             {
                                                 int fuelcost = a.Vehicle.CalculateFuelCosts();
-                                                resultshull += '\n';
-                                                resultshull += "$" + fuelcost;
+                                                wreckresults += '\n';
+                                                wreckresults += "$" + fuelcost;
 
-                                                strnamehull += '\n';
-                                                strnamehull += LocalizationHandler.GetPhrase("fuelcosts");
+                                                wrecklabels += '\n';
+                                                wrecklabels += LocalizationHandler.GetPhrase("fuelcosts");
                                                 DataStore.ChangePlayerCurrency(-fuelcost);
 
                                                 a.Vehicle.ResetTripMeter();
                                                 if (mission.TotalLiabilities != 0)
                                                 {
-                                                    resultshull += '\n';
-                                                    resultshull += "$" + mission.TotalLiabilities;
-                                                    strnamehull += '\n';
-                                                    strnamehull += LocalizationHandler.GetPhrase("liabilities");
+                                                    wreckresults += '\n';
+                                                    wreckresults += "$" + mission.TotalLiabilities;
+                                                    wrecklabels += '\n';
+                                                    wrecklabels += LocalizationHandler.GetPhrase("liabilities");
                                                     DataStore.ChangePlayerCurrency(-mission.TotalLiabilities);
                                                     DataStore.TotalLiabilities += mission.TotalLiabilities;
                                                 }
@@ -1966,11 +1964,11 @@ namespace Pizzarian.util
                                             int repaircost = a.Vehicle.CalculateRepairEstimate();
                                             if (repaircost != 0)
                                             {
-                                                resultshull += '\n';
-                                                resultshull += "$" + repaircost;
+                                                wreckresults += '\n';
+                                                wreckresults += "$" + repaircost;
 
-                                                strnamehull += '\n';
-                                                strnamehull += LocalizationHandler.GetPhrase("repaircosts");
+                                                wrecklabels += '\n';
+                                                wrecklabels += LocalizationHandler.GetPhrase("repaircosts");
                                                 if (TheGame.Mode == TheGame.GameMode.Fun && repaircost > DataStore.GetPlayerCurrency())
                                                 {
                                                     DataStore.SetPlayerCurrency(0);
@@ -1985,9 +1983,9 @@ namespace Pizzarian.util
 
                                         DialogHandler.OpenDialog(LocalizationHandler.GetPhrase("missionaborted") + '\n' + LocalizationHandler.GetPhrase("vehicleinoperable"), TheGame.SCREENWIDTH / 6, TheGame.SCREENHEIGHT / 4 - 10, TheGame.SCREENWIDTH * 2 / 3, 20, false);
                                         DialogHandler.CurrentDialog.SetJustification(DialogBox.Justification.Centered);
-                                        DialogHandler.OpenDialog(strnamehull, TheGame.SCREENWIDTH / 6, TheGame.SCREENHEIGHT / 4 + 20, TheGame.SCREENWIDTH * 2 / 3, TheGame.SCREENHEIGHT / 2, false);
+                                        DialogHandler.OpenDialog(wrecklabels, TheGame.SCREENWIDTH / 6, TheGame.SCREENHEIGHT / 4 + 20, TheGame.SCREENWIDTH * 2 / 3, TheGame.SCREENHEIGHT / 2, false);
                                         DialogHandler.CurrentDialog.Proceed();
-                                        DialogHandler.OpenDialog(resultshull, TheGame.SCREENWIDTH / 6, TheGame.SCREENHEIGHT / 4 + 20, TheGame.SCREENWIDTH * 2 / 3, TheGame.SCREENHEIGHT / 2, false);
+                                        DialogHandler.OpenDialog(wreckresults, TheGame.SCREENWIDTH / 6, TheGame.SCREENHEIGHT / 4 + 20, TheGame.SCREENWIDTH * 2 / 3, TheGame.SCREENHEIGHT / 2, false);
                                         DialogHandler.CurrentDialog.SetJustification(DialogBox.Justification.Right);
                                         DialogHandler.CurrentDialog.Proceed();
                                         mission.EXPGained += mission.TotalDistance / 200;
@@ -2016,27 +2014,27 @@ namespace Pizzarian.util
                                             Overlay.TransitionOut();
                                         }
                                         DataStore.TotalDistance += mission.TotalDistance;
-                                        String resultsshull = "";
-                                        resultsshull += "$" + (DataStore.GetPlayerCurrency() - mission.StartingCurrency) + '\n';
-                                        resultsshull += (mission.RecordLength ? DialogHandler.SYMBOLSMILE2 + " " : "") + mission.TimeTaken + '\n';
-                                        resultsshull += (mission.RecordDeliveries ? DialogHandler.SYMBOLSMILE + " " : "") + mission.PizzasDelivered + "/" + mission.TotalDeliveries + '\n';
-                                        resultsshull += (mission.RecordDistance ? DialogHandler.SYMBOLSMILE + " " : "") + mission.TotalDistance + "sm";
+                                        String results = "";
+                                        results += "$" + (DataStore.GetPlayerCurrency() - mission.StartingCurrency) + '\n';
+                                        results += (mission.RecordLength ? DialogHandler.SYMBOLSMILE2 + " " : "") + mission.TimeTaken + '\n';
+                                        results += (mission.RecordDeliveries ? DialogHandler.SYMBOLSMILE + " " : "") + mission.PizzasDelivered + "/" + mission.TotalDeliveries + '\n';
+                                        results += (mission.RecordDistance ? DialogHandler.SYMBOLSMILE + " " : "") + mission.TotalDistance + "sm";
 
-                                        String strnamesshull = "";
-                                        strnamesshull += LocalizationHandler.GetPhrase("totalearnings") + '\n';
-                                        strnamesshull += LocalizationHandler.GetPhrase("timetaken") + '\n';
-                                        strnamesshull += LocalizationHandler.GetPhrase("pizzasdelivered") + '\n';
-                                        strnamesshull += LocalizationHandler.GetPhrase("distancetraveled");
+                                        String labels = "";
+                                        labels += LocalizationHandler.GetPhrase("totalearnings") + '\n';
+                                        labels += LocalizationHandler.GetPhrase("timetaken") + '\n';
+                                        labels += LocalizationHandler.GetPhrase("pizzasdelivered") + '\n';
+                                        labels += LocalizationHandler.GetPhrase("distancetraveled");
                                         if (TheGame.Mode == TheGame.GameMode.Fun || TheGame.Mode == TheGame.GameMode.ChallengingFun)
                                         {
                                             if (TheGame.Mode == TheGame.GameMode.ChallengingFun) // fuel and liabilities in challenging mode
                                             {
                                                 int fuelcosts = a.Vehicle.CalculateFuelCosts();
-                                                resultsshull += '\n';
-                                                resultsshull += "$" + fuelcosts;
+                                                results += '\n';
+                                                results += "$" + fuelcosts;
 
-                                                strnamesshull += '\n';
-                                                strnamesshull += LocalizationHandler.GetPhrase("fuelcosts");
+                                                labels += '\n';
+                                                labels += LocalizationHandler.GetPhrase("fuelcosts");
 
                                                 DataStore.ChangePlayerCurrency(-fuelcosts);
 
@@ -2044,10 +2042,10 @@ namespace Pizzarian.util
 
                                                 if (mission.TotalLiabilities != 0)
                                                 {
-                                                    resultsshull += '\n';
-                                                    resultsshull += "$" + mission.TotalLiabilities;
-                                                    strnamesshull += '\n';
-                                                    strnamesshull += LocalizationHandler.GetPhrase("liabilities");
+                                                    results += '\n';
+                                                    results += "$" + mission.TotalLiabilities;
+                                                    labels += '\n';
+                                                    labels += LocalizationHandler.GetPhrase("liabilities");
                                                     DataStore.ChangePlayerCurrency(-mission.TotalLiabilities);
                                                     DataStore.TotalLiabilities += mission.TotalLiabilities;
                                                 }
@@ -2057,10 +2055,10 @@ namespace Pizzarian.util
 
                                             if (repaircosts != 0)
                                             {
-                                                resultsshull += '\n';
-                                                resultsshull += "$" + repaircosts;
-                                                strnamesshull += '\n';
-                                                strnamesshull += LocalizationHandler.GetPhrase("repaircosts");
+                                                results += '\n';
+                                                results += "$" + repaircosts;
+                                                labels += '\n';
+                                                labels += LocalizationHandler.GetPhrase("repaircosts");
                                                 //handling insufficient funds
                                                 if (TheGame.Mode == TheGame.GameMode.Fun && repaircosts > DataStore.GetPlayerCurrency())
                                                 {
@@ -2077,9 +2075,9 @@ namespace Pizzarian.util
                                         String label = (mission.IsAborted ? LocalizationHandler.GetPhrase("missionaborted") : LocalizationHandler.GetPhrase("missioncomplete"));
                                         DialogHandler.OpenDialog(label, TheGame.SCREENWIDTH / 6, TheGame.SCREENHEIGHT / 4, TheGame.SCREENWIDTH * 2 / 3, 20, false);
                                         DialogHandler.CurrentDialog.SetJustification(DialogBox.Justification.Centered);
-                                        DialogHandler.OpenDialog(strnamesshull, TheGame.SCREENWIDTH / 6, TheGame.SCREENHEIGHT / 4 + 20, TheGame.SCREENWIDTH * 2 / 3, TheGame.SCREENHEIGHT / 2, false);
+                                        DialogHandler.OpenDialog(labels, TheGame.SCREENWIDTH / 6, TheGame.SCREENHEIGHT / 4 + 20, TheGame.SCREENWIDTH * 2 / 3, TheGame.SCREENHEIGHT / 2, false);
                                         DialogHandler.CurrentDialog.Proceed();
-                                        DialogHandler.OpenDialog(resultsshull, TheGame.SCREENWIDTH / 6, TheGame.SCREENHEIGHT / 4 + 20, TheGame.SCREENWIDTH * 2 / 3, TheGame.SCREENHEIGHT / 2, false);
+                                        DialogHandler.OpenDialog(results, TheGame.SCREENWIDTH / 6, TheGame.SCREENHEIGHT / 4 + 20, TheGame.SCREENWIDTH * 2 / 3, TheGame.SCREENHEIGHT / 2, false);
                                         DialogHandler.CurrentDialog.SetJustification(DialogBox.Justification.Right);
                                         DialogHandler.CurrentDialog.Proceed();
                                         mission.EXPGained += mission.TotalDistance / 200;
