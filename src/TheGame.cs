@@ -9,7 +9,7 @@ namespace Pizzarian
 {
     public class TheGame : Game
     {
-        // stuff for front-facing handling
+        // stuff for screen handling
         public static int DISPLAYWIDTH = 0;
         public static int DISPLAYHEIGHT = 0;
         public static int SCREENWIDTH = 400;
@@ -270,7 +270,7 @@ namespace Pizzarian
             SCREENCOLOR = 1; // this will change the name of the "Config" color on the title screen
             FileHandler.LoadConfig(true);
 
-            // front-facing startup
+            // screen startup
             DISPLAYWIDTH = graphics.GraphicsDevice.Adapter.CurrentDisplayMode.Width;
             DISPLAYHEIGHT = graphics.GraphicsDevice.Adapter.CurrentDisplayMode.Height;
             while (SCREENWIDTH * (FULLSCREENMULTIPLIER + 1) < DISPLAYWIDTH && SCREENHEIGHT * (FULLSCREENMULTIPLIER + 1) < DISPLAYHEIGHT)
@@ -451,7 +451,7 @@ namespace Pizzarian
                         }
                     }
                     // if dialog is open or if a tutorial is open or a menu is blocking (choices are more than just yes and no)
-                    if (DialogHandler.DialogOpen && menuok != false)
+                    if (DialogHandler.DialogOpen && menuok)
                     {
                         // if a menu is open
                         if (DialogHandler.CurrentIsMenu)
@@ -531,7 +531,7 @@ namespace Pizzarian
             // forced quit
             if (InputHandler.SuperQuit) { Quit(); }
 
-            // handling front-ness without breaking
+            // handling fullscreen without breaking
             try
             {
                 if (FULLSCREEN != graphics.IsFullScreen)
@@ -708,9 +708,9 @@ namespace Pizzarian
                 a.OrientHorizontal();
                 a.EnginesOn();
                 a.UseCameraSpace();
-                string key = "";
-                for (int i = 0; i < a.Vehicle.CurrentDurability; i++) { key += DialogHandler.HP; }
-                Text hp = new Text(DialogHandler.SmallOutlinedFont, key, SCREENWIDTH - 46, SCREENHEIGHT - 53, Color.White);
+                string hearts = "";
+                for (int i = 0; i < a.Vehicle.CurrentDurability; i++) { hearts += DialogHandler.HP; }
+                Text hp = new Text(DialogHandler.SmallOutlinedFont, hearts, SCREENWIDTH - 46, SCREENHEIGHT - 53, Color.White);
                 a.SetValue(49, Overlay.AddText(hp));
                 v.CurrentBayItem = 0;
                 Image weapon = v.BayItems[v.CurrentBayItem].GetImageOverlay();

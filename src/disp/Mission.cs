@@ -529,60 +529,60 @@ namespace Pizzarian.disp
             sb.Append(" ");
             sb.Append((intransit) ? (DistanceToDestination + LocalizationHandler.GetPhrase("sm")) : moontext);
             batch.DrawString(DialogHandler.OutlinedFont, sb, LINE2POS, Color.White);
-            int coolVariable = coolness + DataStore.GetPlayer().Vehicle.Coolness + DataStore.GetPlayer().GetValue(16);
-            if (DataStore.SickMovesLevel == 5 && coolVariable > 768 && coolVariable < 1024)
+            int totalcool = coolness + DataStore.GetPlayer().Vehicle.Coolness + DataStore.GetPlayer().GetValue(16);
+            if (DataStore.SickMovesLevel == 5 && totalcool > 768 && totalcool < 1024)
             {
-                coolVariable -= coolness;
+                totalcool -= coolness;
                 coolness += 256;
-                coolVariable += coolness;
+                totalcool += coolness;
                 DataStore.TotalCoolness += 256;
             }
-            if (coolVariable > 1024)
+            if (totalcool > 1024)
             {
                 Color c1 = (tick % 16 < 4) ? TheGame.LIGHTER : ((tick % 16 < 8) ? TheGame.LIGHT : ((tick % 16 < 12) ? TheGame.DARK : TheGame.DARKER));
                 Color c2 = (tick % 16 < 4) ? TheGame.DARKER : ((tick % 16 < 8) ? TheGame.DARK : ((tick % 16 < 12) ? TheGame.LIGHT : TheGame.LIGHTER));
                 batch.Draw(pixel, COOL1, c2);
                 batch.Draw(pixel, COOL3, c1);
             }
-            else if (coolVariable > 768)
+            else if (totalcool > 768)
             {
                 Color c1 = (tick % 16 < 4) ? TheGame.LIGHTER : ((tick % 16 < 8) ? TheGame.LIGHT : ((tick % 16 < 12) ? TheGame.DARK : TheGame.DARKER));
                 Color c2 = (tick % 16 < 4) ? TheGame.DARKER : ((tick % 16 < 8) ? TheGame.DARK : ((tick % 16 < 12) ? TheGame.LIGHT : TheGame.LIGHTER));
                 batch.Draw(pixel, COOL1, TheGame.DARK);
                 batch.Draw(pixel, COOL2, TheGame.LIGHT);
-                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 12, (coolVariable - 768) / 2, 8), c2);
+                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 12, (totalcool - 768) / 2, 8), c2);
                 batch.Draw(pixel, COOL3, c1);
             }
-            else if (coolVariable > 512)
+            else if (totalcool > 512)
             {
                 Color c2 = (tick % 16 < 4) ? TheGame.LIGHTER : ((tick % 16 < 8) ? TheGame.LIGHT : ((tick % 16 < 12) ? TheGame.DARK : TheGame.DARKER));
                 batch.Draw(pixel, COOL1, TheGame.DARK);
                 batch.Draw(pixel, COOL2, TheGame.LIGHT);
                 batch.Draw(pixel, COOL3, TheGame.LIGHTER);
                 batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 9, 128, 2), TheGame.DARKER);
-                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 10, (coolVariable - 512) / 2, 4), c2);
+                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 10, (totalcool - 512) / 2, 4), c2);
             }
-            else if (coolVariable > 384)
+            else if (totalcool > 384)
             {
                 batch.Draw(pixel, COOL1, TheGame.DARK);
                 batch.Draw(pixel, COOL2, TheGame.LIGHT);
                 batch.Draw(pixel, COOL3, TheGame.LIGHTER);
-                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 9, coolVariable - 384, 2), TheGame.DARKER);
+                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 9, totalcool - 384, 2), TheGame.DARKER);
             }
-            else if (coolVariable > 256)
+            else if (totalcool > 256)
             {
                 batch.Draw(pixel, COOL1, TheGame.DARK);
                 batch.Draw(pixel, COOL2, TheGame.LIGHT);
-                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 10, coolVariable - 256, 4), TheGame.LIGHTER);
+                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 10, totalcool - 256, 4), TheGame.LIGHTER);
             }
-            else if (coolVariable > 128)
+            else if (totalcool > 128)
             {
                 batch.Draw(pixel, COOL1, TheGame.DARK);
-                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 11, coolVariable - 128, 6), TheGame.LIGHT);
+                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 11, totalcool - 128, 6), TheGame.LIGHT);
             }
             else
             {
-                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 12, coolVariable, 8), TheGame.DARK);
+                batch.Draw(pixel, new Rectangle(144, TheGame.SCREENHEIGHT - 12, totalcool, 8), TheGame.DARK);
             }
         }
 

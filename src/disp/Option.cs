@@ -120,7 +120,7 @@ namespace Pizzarian.disp
             get
             {
                 Image img = new Image(Loader.LoadTexture("Icons"), 0, 0);
-                img.SetSource((OptionID % 10) * 32, (int)(OptionID / 10) * 32 + 64, 32, 32);
+                img.SetSource((OptionID % 10) * 32, (OptionID / 10) * 32 + 64, 32, 32);
                 return img;
             }
         }

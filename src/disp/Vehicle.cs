@@ -95,8 +95,7 @@ namespace Pizzarian.disp {
         }
         public float FuelUse {
             get {
-                float fu = engine.FuelConsumption + enginemod.FuelConsumption;
-                return fu;
+                return engine.FuelConsumption + enginemod.FuelConsumption;
             }
         }
         public int BayCapacity {

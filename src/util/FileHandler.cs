@@ -79,7 +79,6 @@ namespace Pizzarian.util {
 			File.WriteAllLines(Resolve(CONFIG), lines);
 		}
 
-		// the one caller passes true; no meaning is known for it
 		public static void LoadConfig(bool b) {
 			if (!File.Exists(Resolve(CONFIG))) { return; }
 

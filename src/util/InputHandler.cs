@@ -6,8 +6,8 @@ namespace Pizzarian.util
 {
     static class InputHandler
     {
-        private static Keys[] keys = new Keys[13];
-        private static int[] buttons = new int[13];
+        private static Keys[] keys = new Keys[FUNCTIONCOUNT];
+        private static int[] buttons = new int[FUNCTIONCOUNT];
         private static bool usingdefaults = false;
 
         public const int F_ACCEPT = 0, F_DENY = 1, F_JUMP = 2, F_ACT = 3, F_MENU = 4, F_L = 5, F_R = 6, F_START = 7, F_BACK = 8, F_UP = 9, F_DOWN = 10, F_LEFT = 11, F_RIGHT = 12;

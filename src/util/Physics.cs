@@ -175,7 +175,7 @@ namespace Pizzarian.util
 				distances[i] = new int[destinations.Length + 1];
 				for (int j = 0; j < destinations.Length; j++)
 					if (j != i)
-						distances[i][j] = CalculateDistance(i < destinations.Length ? destinations[i] : 4, destinations[j]);
+						distances[i][j] = CalculateDistance(i < destinations.Length ? destinations[i] : COLONY, destinations[j]);
 			}
 			List<int> checkstate = new List<int>();
 			for (int i = 0; i < destinations.Length; i++)
