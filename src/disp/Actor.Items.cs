@@ -39,7 +39,7 @@ namespace Pizzarian.disp {
                 this.face = Face.Blink;
             }
 
-            if (tick > VAL_PIZZACOOLNESS2 && tick % VAL_PIZZACOOLNESS2 == 0) {
+            if (tick > 16 && tick % 16 == 0) {
                 bool R = (parent.Player.Worldprint.X >= this.Worldprint.X && parent.Player.Worldprint.X != this.Worldprint.X);
                 bool D = (parent.Player.Worldprint.Y <= this.Worldprint.Y && parent.Player.Worldprint.Y != this.Worldprint.Y);
                 bool U = (parent.Player.Worldprint.X == this.Worldprint.X);
@@ -112,12 +112,12 @@ namespace Pizzarian.disp {
         }
         private void Cloudspawner() {
             if (this.values[VAL_SLOWDOWN] == 0) {
-                if (tick % (this.values[VAL_DIRECTION] == 0 ? 96 : VAL_PIZZACOOLNESS2) == 0) {
+                if (tick % (this.values[VAL_DIRECTION] == 0 ? 96 : 16) == 0) {
                     if (Randomize.GetInt(0, this.values[VAL_DIRECTION] == 0 ? 3 : 1) == 0) {
                         this.values[VAL_LANECHANGE] = Randomize.GetInt(0, 1);
                         this.values[VAL_SPEED] = this.values[VAL_LANECHANGE] == 0 ? Randomize.GetInt(48, 96) : Randomize.GetInt(128, 256);
                         this.values[VAL_SLOWDOWN] = Randomize.GetInt(4, 12);
-                        this.values[VAL_WEAPONPOWER] = this.values[VAL_LANECHANGE] == 0 ? this.values[VAL_SPEED] > VAL_FINALDELIVERY ? Randomize.GetInt(4, 6) : Randomize.GetInt(2, 4) : this.values[VAL_SPEED] > 192 ? Randomize.GetInt(6, 8) : Randomize.GetInt(4, 6);
+                        this.values[VAL_WEAPONPOWER] = this.values[VAL_LANECHANGE] == 0 ? this.values[VAL_SPEED] > 80 ? Randomize.GetInt(4, 6) : Randomize.GetInt(2, 4) : this.values[VAL_SPEED] > 192 ? Randomize.GetInt(6, 8) : Randomize.GetInt(4, 6);
                         this.values[VAL_TARGETPOS] = Randomize.GetInt(8 * (4 * this.values[VAL_DIRECTION]), TheGame.SCREENHEIGHT - 8 * (4 * this.values[VAL_DIRECTION]));
 
                         this.values[VAL_BOMBINUSE] = Math.Max((this.values[VAL_WEAPONPOWER] / 2) - 1, 1);
@@ -127,7 +127,7 @@ namespace Pizzarian.disp {
             }
 
             if (this.values[VAL_SLOWDOWN] > 0 && tick % values[VAL_BOMBINUSE] == 0) {
-                this.Position = new Point((int)(this.values[VAL_DIRECTION] == 0 ? TheGame.SCREENWIDTH : -32), this.values[VAL_TARGETPOS] + Randomize.GetInt(-this.values[VAL_WEAPONPOWER], this.values[VAL_WEAPONPOWER]));
+                this.Position = new Point(this.values[VAL_DIRECTION] == 0 ? TheGame.SCREENWIDTH : -32, this.values[VAL_TARGETPOS] + Randomize.GetInt(-this.values[VAL_WEAPONPOWER], this.values[VAL_WEAPONPOWER]));
 
                 Pixelwork p = DataStore.GetPixelwork((int)Pixelworks.Occupant);
                 p.SetSize(this.values[VAL_WEAPONPOWER] * 2);
@@ -172,7 +172,7 @@ namespace Pizzarian.disp {
             if (this.values[0] == 0) {
                 Pizzarian.util.MediaHandler.SoundPlay("Startup");
                 this.values[0] = 1;
-                this.values[1] = 384 + ((int)TheGame.Mode != 0 ? 0 : 128);
+                this.values[1] = 384 + (TheGame.Mode != TheGame.GameMode.MindlessFun ? 0 : 128);
                 this.parent.Player.ShieldOn();
             } else if (this.values[0] == 1) {
                 if (this.values[1] > 64 && this.values[1] % 64 == 0) {
@@ -247,7 +247,7 @@ namespace Pizzarian.disp {
         //PATHFINDERS
         private void RepairDrone() {
             if (this.tick <= 160) {
-                Actor parent = this.parent.GetActor(this.values[VAL_PARENTID]);
+                Actor parentActor = this.parent.GetActor(this.values[VAL_PARENTID]);
 
                 if (this.tick % 48 == 0) {
                     this.facing = this.values[VAL_OFFSETX] >= 0 ? Direction.Left : Direction.Right;
@@ -256,8 +256,8 @@ namespace Pizzarian.disp {
                     Pixelwork p = DataStore.GetPixelwork((int)Pixelworks.Phaser);
                     double angle = 0;
 
-                    double xc = parent.Footprint.Center.X - this.Footprint.Center.X;
-                    double yc = this.Footprint.Center.Y - parent.Footprint.Center.Y;
+                    double xc = parentActor.Footprint.Center.X - this.Footprint.Center.X;
+                    double yc = this.Footprint.Center.Y - parentActor.Footprint.Center.Y;
                     
                     if (yc == 0) {
                         if (xc >= 0) {
@@ -291,16 +291,16 @@ namespace Pizzarian.disp {
 
                     this.AddEffect(p, new Point(0, 0));
                 } else if (this.tick % 48 == 16) {
-                    parent.Vehicle.Repair(1);
-                    Overlay.RemoveOverlay(parent.GetValue(VAL_HPOVERLAY));
+                    parentActor.Vehicle.Repair(1);
+                    Overlay.RemoveOverlay(parentActor.GetValue(VAL_HPOVERLAY));
                     string hp = "";
 
-                    for (int i = 0; i < parent.vehicle.CurrentDurability; ++i) {
+                    for (int i = 0; i < parentActor.vehicle.CurrentDurability; ++i) {
                         hp += DialogHandler.HP;
                     }
 
                     Text t = new Text(DialogHandler.SmallOutlinedFont, hp, TheGame.SCREENWIDTH - 46, TheGame.SCREENHEIGHT - 53, Color.White);
-                    parent.SetValue(VAL_HPOVERLAY, Overlay.AddText(t));
+                    parentActor.SetValue(VAL_HPOVERLAY, Overlay.AddText(t));
 
                     int multiplier = this.orientation == Orientation.Vertical ? 2 : 1;
 
@@ -308,16 +308,16 @@ namespace Pizzarian.disp {
 
                     if (this.values[VAL_OFFSETX] <= 0 && this.values[VAL_OFFSETY] <= 0) {
                         c.SetAngle((float)(3 * Math.PI / 4));
-                        c.SetPos(parent.Worldprint.Center.X - 8 * multiplier, parent.Worldprint.Center.Y - 8);
+                        c.SetPos(parentActor.Worldprint.Center.X - 8 * multiplier, parentActor.Worldprint.Center.Y - 8);
                     } else if (this.values[VAL_OFFSETX] > 0 && this.values[VAL_OFFSETY] <= 0) {
                         c.SetAngle((float)(Math.PI / 4));
-                        c.SetPos(parent.Worldprint.Center.X + 8 * multiplier, parent.Worldprint.Center.Y - 8);
+                        c.SetPos(parentActor.Worldprint.Center.X + 8 * multiplier, parentActor.Worldprint.Center.Y - 8);
                     } else if (this.values[VAL_OFFSETX] <= 0 && this.values[VAL_OFFSETY] > 0) {
                         c.SetAngle((float)(5 * Math.PI / 4));
-                        c.SetPos(parent.Worldprint.Center.X - 8 * multiplier, parent.Worldprint.Center.Y + 8);
+                        c.SetPos(parentActor.Worldprint.Center.X - 8 * multiplier, parentActor.Worldprint.Center.Y + 8);
                     } else if (this.values[VAL_OFFSETX] > 0 && this.values[VAL_OFFSETY] > 0) {
                         c.SetAngle((float)(7 * Math.PI / 4));
-                        c.SetPos(parent.Worldprint.Center.X + 8 * multiplier, parent.Worldprint.Center.Y + 8);
+                        c.SetPos(parentActor.Worldprint.Center.X + 8 * multiplier, parentActor.Worldprint.Center.Y + 8);
                     }
 
                     Overlay.AddEffect(c);
@@ -344,8 +344,8 @@ namespace Pizzarian.disp {
                     }
                 }
 
-                this.pos.X = parent.Footprint.Center.X + this.values[VAL_OFFSETX];
-                this.pos.Y = parent.Footprint.Center.Y + this.values[VAL_OFFSETY] + (this.orientation == Orientation.Horizontal ? -6 : 0);
+                this.pos.X = parentActor.Footprint.Center.X + this.values[VAL_OFFSETX];
+                this.pos.Y = parentActor.Footprint.Center.Y + this.values[VAL_OFFSETY] + (this.orientation == Orientation.Horizontal ? -6 : 0);
             } else {
                 this.pos.Y += 1;
             }

@@ -15,14 +15,14 @@ namespace Pizzarian.disp
 				ShieldOn();
 			}
 			// make the Police drive after Dex vertically constrained
-			int imax;
+			int factor;
 			float ograv;
 			float reqgrav;
 			
 			// this effectively sets the Police to remain at whatever speed they
 			// need to get to the target
 			// keeps them more or less on top of each other but never past
-			if(values[VAL_FINALDELIVERY] == 0 && parent.CurrentMission.DistanceToDestination > MAXVALUES)
+			if(values[VAL_FINALDELIVERY] == 0 && parent.CurrentMission.DistanceToDestination > 128)
 			{
 				// big check to determine if actor is really close to your rear
 				if(parent.Player.Worldprint.Left > Worldprint.Center.X
@@ -38,7 +38,7 @@ namespace Pizzarian.disp
 
 				if(values[VAL_SPARKLERINUSE] > 0)// if firing weapon
 				{
-					imax = TheGame.Mode == TheGame.GameMode.MindlessFun ? 3 :
+					factor = TheGame.Mode == TheGame.GameMode.MindlessFun ? 3 :
 						TheGame.Mode == TheGame.GameMode.Fun ? 2 : 1;
 					if(parent.Player.Worldprint.Intersects(new Rectangle(Worldprint.Right, Worldprint.Center.Y - 16,
 						TheGame.SCREENWIDTH, 32)))
@@ -46,7 +46,7 @@ namespace Pizzarian.disp
 
 						if(values[VAL_SPARKLERINUSE] < 64 - (parent.Player.Worldprint.Left - Worldprint.Right) / 8)
 						{
-							parent.Player.Position = new Point(parent.Player.Position.X - (5 - imax), parent.Player.Position.Y);
+							parent.Player.Position = new Point(parent.Player.Position.X - (5 - factor), parent.Player.Position.Y);
 						}
 					}
 					values[VAL_SPARKLERINUSE]--;
@@ -55,7 +55,7 @@ namespace Pizzarian.disp
 						RemoveEffect(values[VAL_WEAPONEFFECT]);
 						RemoveEffect(values[VAL_WEAPONEFFECT2]);
 					}
-					else if(values[VAL_SPARKLERINUSE] % VAL_LANECHANGE == 0)
+					else if(values[VAL_SPARKLERINUSE] % 32 == 0)
 					{
 						MediaHandler.SoundPlay("Charging");
 					}
@@ -85,7 +85,7 @@ namespace Pizzarian.disp
 							values[VAL_SPARKLERINUSE] = 64;
 						}
 					}
-					else if(Worldprint.Right > parent.Player.Worldprint.Left - 8 && values[VAL_SLOWDOWN] < MAXVALUES)
+					else if(Worldprint.Right > parent.Player.Worldprint.Left - 8 && values[VAL_SLOWDOWN] < 128)
 					{
 						if(Worldprint.Right - parent.Player.Worldprint.Left > 32)
 						{
@@ -154,7 +154,7 @@ namespace Pizzarian.disp
 			reqgrav = values[VAL_SPEED] / vehicle.Acceleration;
 			Force((ograv - reqgrav)*values[VAL_DIRECTION],
 				values[VAL_FINALDELIVERY] == 1? reqgrav * values[VAL_LANECHANGE] : values[VAL_LANECHANGE]);
-			shieldtime = VAL_LANECHANGE;
+			shieldtime = 32;
 		}
 
 		private void AvoidObstacles()
@@ -665,18 +665,18 @@ namespace Pizzarian.disp
 						}
 					}
 				}
-				int cou = 0;
-				for(int de = 0; de < values[VAL_ENEMYHP]; de++)
+				int alive = 0;
+				for(int i = 0; i < values[VAL_ENEMYHP]; i++)
 				{
-					if(parent.GetActor(values[VAL_ENEMYWEAPON + de]).GetValue(VAL_ENEMYHP) > 0)
+					if(parent.GetActor(values[VAL_ENEMYWEAPON + i]).GetValue(VAL_ENEMYHP) > 0)
 					{
-						cou++;
+						alive++;
 					}
 				}
-				if(cou == 0 || tick > 1280*(values[VAL_WEAPONPOWER] + 1))
+				if(alive == 0 || tick > 1280*(values[VAL_WEAPONPOWER] + 1))
 				{
 					values[VAL_ENEMYHP] = 0;
-					values[VAL_SLOWDOWN] = MAXVALUES;
+					values[VAL_SLOWDOWN] = 128;
 				}
 			}
 			else if(tick >= 2)
@@ -709,47 +709,46 @@ namespace Pizzarian.disp
 		private void SetUpForm1()
 		{
 			graphset = Loader.LoadTexture("Enemy1");
-			int xd = 0;
-			int yd = 0;
-			int wpn = values[VAL_WEAPONPOWER];
+			int pods = 0;
+			int laser = 0;
 			// vary form for each if possible
-			switch (wpn)
+			switch (values[VAL_WEAPONPOWER])
 			{
 				case 0:
-					xd = 2;
+					pods = 2;
 					break;
 				case 1:
-					xd = 2;
-					yd = 1;
+					pods = 2;
+					laser = 1;
 					break;
 			}
 			values[VAL_ENEMYHP] = 0;
-			for(int de = 0; de < xd; de++)
+			for(int i = 0; i < pods; i++)
 			{
-				Actor parg = new Actor(-1, "LaserPod", Point.Zero, false);
-				parg.Load();
-				switch (de)
+				Actor pod = new Actor(-1, "LaserPod", Point.Zero, false);
+				pod.Load();
+				switch (i)
 				{
 					case 0:
-						parg.SetValue(VAL_OFFSETX, -2);
-						parg.SetValue(VAL_OFFSETY, 26);
+						pod.SetValue(VAL_OFFSETX, -2);
+						pod.SetValue(VAL_OFFSETY, 26);
 						break;
 					case 1:
-						parg.SetValue(VAL_OFFSETX, -2);
-						parg.SetValue(VAL_OFFSETY, 88);
+						pod.SetValue(VAL_OFFSETX, -2);
+						pod.SetValue(VAL_OFFSETY, 88);
 						break;
 				}
-				parg.SetValue(VAL_OFFSET, de%2 == 0 ? 0 : 32);
-				if(de >= 2)
+				pod.SetValue(VAL_OFFSET, i%2 == 0 ? 0 : 32);
+				if(i >= 2)
 				{
-					parg.SetValue(VAL_LANECHANGE, 1);
+					pod.SetValue(VAL_LANECHANGE, 1);
 				}
-				parg.SetValue(VAL_PARENTID, UID);
-				parent.AddActor(parg);
-				values[VAL_ENEMYWEAPON + values[VAL_ENEMYHP]] = parg.UID;
+				pod.SetValue(VAL_PARENTID, UID);
+				parent.AddActor(pod);
+				values[VAL_ENEMYWEAPON + values[VAL_ENEMYHP]] = pod.UID;
 				values[VAL_ENEMYHP]++;
 			}
-			if(yd == 1)
+			if(laser == 1)
 			{
 				Actor cann = new Actor(-1, "LaserCannon", Point.Zero, false);
 				cann.Load();
