@@ -1373,8 +1373,6 @@ namespace Pizzarian.util
                                                     else if (mission != null && !mission.IsInTransit)
                                                     {
                                                         bool aispizza = a.Name == "Pizza";
-                                                        bool bispizza = b.Name == "Pizza";
-                                                        bool aisdelivery = a.Name == "Delivery";
                                                         bool bisdelivery = b.Name == "Delivery";
 
                                                         if (aispizza)
